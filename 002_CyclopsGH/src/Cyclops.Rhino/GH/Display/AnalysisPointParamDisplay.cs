@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using Cyclops.GH.Goos;
+using Cyclops.Objects.Sampling;
+
+namespace Cyclops.GH.Display
+{
+    public class AnalysisPointParamDisplay: DisplayScaled
+    {
+        public AnalysisPointParamDisplay(IEnumerable<CyclopsGhGoo<AnalysisPoint>> analysisPoints)
+        {
+            foreach (var goo in analysisPoints)
+            {
+                if (goo.DisplayObject is AnalysisPointDisplay anPtDisplay)
+                {
+                    Positions.AddRange(anPtDisplay.Positions);
+                    Directions.AddRange(anPtDisplay.Directions);
+                }
+            }
+        }
+    }
+}
