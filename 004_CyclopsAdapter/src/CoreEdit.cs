@@ -1,3 +1,4 @@
+using Cyclops.ApplicationInsight;
 using Cyclops.Helpers;
 using Cyclops.Objects;
 using Cyclops.Objects.Enums;
@@ -538,7 +539,7 @@ namespace Cyclops.Native
     /// </summary>
     /// <param name="skies">A list of skies to be used.</param>
     /// <param name="timeSpan">The timespan is used to determined the weight of every sky.</param>
-    public void SetSkies(List<Sky> skies, double timeSpan)
+    public void SetSkies(List<Sky> skies, double timeSpan = 1)
     {
       var luminanceCellCount = skies[0].LuminanceCells.Length;
       var luminanceCells = new LuminanceCell[skies.Count * luminanceCellCount];

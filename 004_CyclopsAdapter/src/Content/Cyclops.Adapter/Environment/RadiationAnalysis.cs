@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Cyclops.Attributes;
-using Cyclops.Integration;
 using Cyclops.Native;
 using Cyclops.Objects;
 using Cyclops.Objects.Environment;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cyclops.Attributes;
-using Cyclops.Integration;
-using Cyclops.Integration.Exceptions;
 using Cyclops.Native;
 using Cyclops.Objects;
 using Cyclops.Objects.Environment;

@@ -1,7 +1,5 @@
 using System;
 using Cyclops.Attributes;
-using Cyclops.Integration;
-using Cyclops.Integration.Exceptions;
 using Cyclops.Native;
 using Cyclops.Objects;
 

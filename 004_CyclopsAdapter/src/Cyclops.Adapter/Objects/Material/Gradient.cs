@@ -357,7 +357,7 @@ namespace Cyclops.Objects.Material
         }
 
         // Convert a color to a gradient, returning a single colour gradient.
-        public static explicit operator Gradient(Color c)
+        public static implicit operator Gradient(Color c)
         {
             return new Gradient(new List<Color>() {c}, new List<double>() {1});
         }

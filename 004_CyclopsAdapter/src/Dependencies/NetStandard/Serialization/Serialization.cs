@@ -25,7 +25,7 @@ public static class Serialization
                 IncludeFields = true,
             };
 
-            foreach (var type in Helpers.GetAssignableTypes<ICyclopsData>().Where(x => x.IsAbstract))
+            foreach (var type in Converters.Helpers.GetAssignableTypes<ICyclopsData>().Where(x => x.IsAbstract))
                 _options.Converters.Add((JsonConverter)Activator.CreateInstance(typeof(CyclopsClassConverter<>).MakeGenericType(type)));
 
             return _options;
