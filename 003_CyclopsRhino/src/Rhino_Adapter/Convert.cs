@@ -8,7 +8,6 @@ using Cyclops.Objects.Primitive;
 using RG = Rhino.Geometry;
 using RD = Rhino.Display;
 using RDocs = Rhino.DocObjects;
-using Cyclops.Rhino3d.Extensions;
 
 namespace Cyclops.Rhino3d
 {
@@ -229,15 +228,7 @@ namespace Cyclops.Rhino3d
         return FromRhino(ellipse);
       }
 
-      switch (curve)
-      {
-        case RG.NurbsCurve nurbsCurve:
-          return FromRhino(nurbsCurve);
-        case RG.PolyCurve polyCurve:
-          return FromRhino(polyCurve);
-        default:
-          return FromRhino(curve.ToNurbsCurve());
-      }
+      throw new NotSupportedException("Conversion of " + t.Name + " to Cyclops is not supported: Cyclops has no NURBS or poly curve, only lines, circles, arcs, ellipses and polylines.");
     }
 
     public static BoundingBox FromRhino(this RG.BoundingBox boundingBox)
