@@ -211,10 +211,10 @@ static float hit(const Tri *t, V3 o, V3 d)
     float det = dot(t->e1, p), u, v, dist;
     if (fabsf(det) < 1e-12f) return -1;
     u = dot(s, p) / det;
-    if (u < 0 || u > 1) return -1;
+    if (u < -1e-5f || u > 1 + 1e-5f) return -1;
     q = cross(s, t->e1);
     v = dot(d, q) / det;
-    if (v < 0 || u + v > 1) return -1;
+    if (v < -1e-5f || u + v > 1 + 1e-5f) return -1;
     dist = dot(t->e2, q) / det;
     return dist > 1e-5f ? dist : -1;
 }
@@ -400,6 +400,14 @@ static double relativeLuminance(V3 d, V3 s, const SkyCo *k)
     return fmax(0, (1 + k->a * exp(k->b / d.z)) * (1 + k->c * (exp(k->d * chi) - exp(k->d * PI / 2)) + k->e * cosChi * cosChi));
 }
 
+/* Mean of n cells taken every stride cells: the skies' equal time steps weigh alike. */
+static Lum average(const Lum *l, uint32_t n, uint32_t stride)
+{
+    double dl = 0, dr = 0, sl = 0, sr = 0;
+    for (uint32_t i = 0; i < n; i++, l += stride) dl += l->diffLum, dr += l->diffRad, sl += l->dirLum, sr += l->dirRad;
+    return lum(dl / n, dr / n, sl / n, sr / n);
+}
+
 static int skyLuminance(void **o)
 {
     Lum *out = o[0], *ground = o[1], *mean = o[2], *meanGround = o[3];
@@ -438,22 +446,8 @@ static int skyLuminance(void **o)
         }
         ground[i] = lum(rho * diffuse / PI * e.diffuse, rho * diffuse / PI, rho * direct * height / PI * e.direct, rho * direct * height / PI);
     }
-    for (c = 0; mean && c < cells; c++)
-    {
-        double dl = 0, dr = 0, sl = 0, sr = 0;
-        for (uint32_t i = 0; i < n; i++)
-        {
-            Lum *l = &out[(size_t)i * cells + c];
-            dl += l->diffLum, dr += l->diffRad, sl += l->dirLum, sr += l->dirRad;
-        }
-        mean[c] = lum(dl / n, dr / n, sl / n, sr / n);
-    }
-    if (meanGround)
-    {
-        double dl = 0, dr = 0, sl = 0, sr = 0;
-        for (uint32_t i = 0; i < n; i++) dl += ground[i].diffLum, dr += ground[i].diffRad, sl += ground[i].dirLum, sr += ground[i].dirRad;
-        meanGround[0] = lum(dl / n, dr / n, sl / n, sr / n);
-    }
+    for (c = 0; mean && c < cells; c++) mean[c] = average(out + c, n, cells);
+    if (meanGround) meanGround[0] = average(ground, n, 1);
     return 0;
 }
 

@@ -19,7 +19,7 @@ namespace Cyclops.Instructions.Manage
         /// <param name="sceneObject"></param>
         /// <param name="removed"></param>
         [MethodInfo("Remove Object", "RO", "Remove an object from a scene.", true)]
-        public void RemoveObjectMethod(Scene scene,
+        public static void RemoveObjectMethod(Scene scene,
             [ParameterInfo("Scene Object", "O", "The object to remove.")] SceneObject sceneObject,
             [ParameterInfo("Removed", "R", "Boolean value indicating if the object was successfully removed.")] out bool removed)
         {
