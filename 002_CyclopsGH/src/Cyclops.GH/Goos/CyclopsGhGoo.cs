@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using Cyclops.Attributes;
-using Cyclops.Exceptions;
 using Cyclops.GH.Display;
 using Cyclops.Interface;
 using Cyclops.Rhino3d;

@@ -137,7 +137,7 @@ namespace Cyclops.GH.Load
             {
                 bool isPlus = UserInfo.Type == UserType.Plus;
 
-                using (InfoWindow window = new InfoWindow("About Cyclops", "System Details", null, 500, 265, showLogo: true, isCyclopsPlus: isPlus))
+                using (InfoWindow window = new InfoWindow("About Cyclops", "System Details", null, 500, 265))
                 {
                     window.ShowModal();
                 }

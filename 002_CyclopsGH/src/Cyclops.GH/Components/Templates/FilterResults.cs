@@ -1,7 +1,6 @@
 using Cyclops.GH.Helpers;
 using Cyclops.GH.Parameters;
 using Cyclops.Helpers;
-using Cyclops.Objects.Deconstructors;
 using Cyclops.Objects.Result;
 using Cyclops.Properties;
 using Eto.Forms;

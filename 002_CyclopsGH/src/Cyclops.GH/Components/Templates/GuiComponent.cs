@@ -19,7 +19,7 @@ namespace Cyclops.GH.Components.Templates
         }
 
         public override Guid ComponentGuid => _componentAttribute.Guid;
-        public override GH_Exposure Exposure => _componentAttribute.Exposure;
+        public override GH_Exposure Exposure => (GH_Exposure)_componentAttribute.Exposure;
 
         protected override string URLName => typeof(T).Name;
     }

@@ -1,0 +1,44 @@
+using System;
+using System.Drawing;
+using Grasshopper.Kernel;
+
+namespace Cyclops.GH.Load
+{
+    /// <summary>
+    /// Describes a Cyclops component or parameter to the component server, which creates new instances through it.
+    /// </summary>
+    public class CyclopsCompiledObjectProxy : IGH_ObjectProxy
+    {
+        private readonly IGH_DocumentObject _object;
+        private readonly GH_AssemblyInfo _info;
+
+        public CyclopsCompiledObjectProxy(IGH_DocumentObject obj, GH_AssemblyInfo info)
+        {
+            _object = obj;
+            _info = info;
+        }
+
+        public Guid Guid => _object.ComponentGuid;
+
+        public IGH_InstanceDescription Desc => _object;
+
+        public GH_Exposure Exposure => _object.Exposure;
+
+        public Bitmap Icon => _object.Icon_24x24;
+
+        public GH_ObjectType Kind => GH_ObjectType.CompiledObject;
+
+        public Guid LibraryGuid => _info.Id;
+
+        public string Location => _info.Location;
+
+        public bool Obsolete => _object.Obsolete;
+
+        public Type Type => _object.GetType();
+
+        public IGH_DocumentObject CreateInstance()
+        {
+            return (IGH_DocumentObject)Activator.CreateInstance(Type);
+        }
+    }
+}
