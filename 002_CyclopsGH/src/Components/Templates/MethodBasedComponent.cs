@@ -337,6 +337,7 @@ namespace Cyclops.GH.Components.Templates
                 .Select(method => new ToolStripMenuItem(method.Value.Name)
                 {
                     ToolTipText = method.Value.Description,
+                    AccessibleName = method.Value.Name,
                     Tag = "CyclopsSubComponent" // just a tag to distinguish from user objects
                 });
 

@@ -52,7 +52,7 @@ namespace Cyclops.GH.Components.Templates {
             // This is the base component being instantiated and not a generated enum - add the enum types to the right-click menu for the user to select.
             if (_enumName != null) return;
             foreach (string key in _enumTypeRegistry.Keys) {
-                var item = new ToolStripMenuItem(key);
+                var item = new ToolStripMenuItem(key) { AccessibleName = key };
                 item.Click += Menu_DoClick;
                 string desc = _enumTypeProperties[_enumTypeRegistry[key]].Item1.Description;
                 if (desc is not null) item.ToolTipText = desc;
