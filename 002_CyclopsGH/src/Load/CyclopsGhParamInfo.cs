@@ -38,7 +38,7 @@ namespace Cyclops.GH.Load
             NickName = info.NickName;
             Description = info.Description;
             Type = type;
-            DefaultValue = defaultValue;
+            DefaultValue = defaultValue is Missing ? DBNull.Value : defaultValue;
             IsOptional = isOptional;
             var elementType = type == typeof(string) ? null : type.IsArray ? type.GetElementType() : type.IsGenericType && typeof(IEnumerable).IsAssignableFrom(type) ? type.GetGenericArguments()[0] : null;
             Access = elementType == null ? GH_ParamAccess.item : GH_ParamAccess.list;

@@ -162,7 +162,7 @@ public class CyclopsPersistentParam<T> : GH_PersistentParam<CyclopsGhGoo<T>>, IG
 
     public bool Hidden { get; set; }
 
-    public BoundingBox ClippingBox => DisplayObject?.BoundingBox ?? default;
+    public BoundingBox ClippingBox => DisplayObject?.BoundingBox ?? Preview_ComputeClippingBox();
 
     #endregion
 
