@@ -1,5 +1,6 @@
 // Stand-in for the Rhino host's RhinoCommon assembly: only the types and members Cyclops calls; nothing renders.
 using System;
+using System.Collections.Generic;
 using Rhino.DocObjects.Tables;
 
 namespace Rhino
@@ -12,8 +13,14 @@ namespace Rhino
 
         public static void WriteLine(string message) => Console.WriteLine(message);
 
-        // There is no command line to run scripts on.
-        public static bool RunScript(string script, bool echo) => false;
+        // There is no command line: the scripts the plug-in asked to run are kept, none runs.
+        public static List<string> Scripts { get; } = new List<string>();
+
+        public static bool RunScript(string script, bool echo)
+        {
+            Scripts.Add(script);
+            return false;
+        }
     }
 
     public class RhinoDoc
