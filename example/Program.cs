@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Grasshopper;
+using Grasshopper.GUI;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Rhino.Geometry;
@@ -12,7 +13,8 @@ namespace Cyclops.Example
 {
     /// <summary>
     /// Plays Grasshopper's part: loads the Cyclops plug-in from its folder, lists what it registered,
-    /// then builds and solves a small sunlight hour definition with the registered components.
+    /// then builds and solves a small sunlight hour definition with the registered components in the editor,
+    /// whose Cyclops menu stays open until the editor is closed.
     /// </summary>
     public static class Program
     {
@@ -36,7 +38,8 @@ namespace Cyclops.Example
             foreach (var proxy in proxies.Where(x => x.Exposure != GH_Exposure.hidden).OrderBy(x => x.Desc.SubCategory.Trim()).ThenBy(x => x.Desc.Name))
                 Console.WriteLine($"  {proxy.Desc.SubCategory.Trim(),-10} {proxy.Desc.Name}");
 
-            var document = new GH_Document();
+            var editor = new GH_DocumentEditor();
+            var document = editor.Canvas.Document;
             var location = Place(document, "Location", "Location From Coordinates");
             Set(location, "Latitude", 51.48);
             Set(location, "Longitude", 0.0);
@@ -66,6 +69,8 @@ namespace Cyclops.Example
                     Console.WriteLine($"{component.Name}: {message}");
             var hours = analysis.Params.Output.First(x => x.Name == "Sunlight Hours").VolatileData.AllData(true).ToList();
             Console.WriteLine("Sunlight hours on the 21st of June, south and north of the building: " + string.Join(", ", hours));
+
+            Application.Run(editor);
             return hours.Count == 2 ? 0 : 1;
         }
 

@@ -19,10 +19,14 @@ namespace Cyclops.Tests
 {
     public class PluginLoadTests
     {
+        public PluginLoadTests()
+        {
+            GhHost.Load();
+        }
+
         [Fact]
         public void LoadPluginRegistersEveryComponentAndParameter()
         {
-            GhHost.Load();
             var proxies = Instances.ComponentServer.ObjectProxies.Where(x => x.LibraryGuid == CyclopsInfo.StaticId).ToList();
 
             var cyclopsTypes = typeof(CyclopsObject).Assembly.GetTypes()
@@ -50,7 +54,6 @@ namespace Cyclops.Tests
         [Fact]
         public void LoadPluginRegistersDisplaysFiltersAndEnums()
         {
-            GhHost.Load();
             Assert.IsType<AnalysisPointDisplay>(new AnalysisPoint().ToRhinoDisplay());
             Assert.IsType<SunRigDisplay>(new SunRig().ToRhinoDisplay());
             Assert.IsType<GeometryDisplay>(new Geometry().ToRhinoDisplay());
