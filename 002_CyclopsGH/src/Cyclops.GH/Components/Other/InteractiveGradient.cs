@@ -422,7 +422,7 @@ namespace Cyclops.GH.Components.Other
             {
                 reader.AddMessage("CyclopsGradient chunk is missing, archive is corrupt", GH_Message_Type.error);
                 m_gradient = null;
-                m_gradient = this.GHGradient;
+                this.GHGradient = DefaultGradient;
             }
             else
             {
