@@ -7,6 +7,7 @@ using Cyclops.GH.Load;
 using Cyclops.GH.Properties;
 using Cyclops.Helpers;
 using Grasshopper;
+using Grasshopper.GUI;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
@@ -46,7 +47,32 @@ namespace Cyclops.Tests
                 : null;
         }
 
+        /// <summary>
+        /// A tutorial file in the folder beside the plug-in when the editor opened.
+        /// </summary>
+        public static readonly string Tutorial = Path.Combine(Path.GetDirectoryName(typeof(GhHost).Assembly.Location), "TutorialFiles", "Sunlight", "Hours.gh");
+
+        private static readonly Lazy<GH_DocumentEditor> _editor = new Lazy<GH_DocumentEditor>(() =>
+        {
+            Load();
+            Directory.CreateDirectory(Path.GetDirectoryName(Tutorial));
+            File.WriteAllText(Tutorial, "");
+            try
+            {
+                return new GH_DocumentEditor();
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(Tutorial)), true);
+            }
+        });
+
         public static void Load() => _ = _load.Value;
+
+        /// <summary>
+        /// Grasshopper's one editor window, which the plug-in adds its menu to.
+        /// </summary>
+        public static GH_DocumentEditor Editor => _editor.Value;
 
         /// <summary>
         /// Places a registered component in a new document; a component with several methods becomes the one named.

@@ -40,8 +40,7 @@ namespace Cyclops.Tests
         /// </summary>
         private static GH_Canvas NewCanvasDocument()
         {
-            GhHost.Load();
-            var canvas = (Instances.DocumentEditor ?? new GH_DocumentEditor()).Canvas;
+            var canvas = GhHost.Editor.Canvas;
             canvas.Document = new GH_Document();
             Instances.ActiveCanvas = canvas;
             return canvas;

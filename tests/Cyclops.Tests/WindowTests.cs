@@ -169,22 +169,7 @@ namespace Cyclops.Tests
         [Fact]
         public void TheCyclopsMenuOpensAboutRunsTheUpdateScriptOpensTutorialsAndShowsErrors()
         {
-            GhHost.Load();
-            // The folder beside the plug-in
-            string tutorials = Path.Combine(Path.GetDirectoryName(typeof(WindowTests).Assembly.Location), "TutorialFiles");
-            string tutorial = Path.Combine(tutorials, "Sunlight", "Hours.gh");
-            Directory.CreateDirectory(Path.GetDirectoryName(tutorial));
-            File.WriteAllText(tutorial, "");
-            GH_DocumentEditor editor;
-            try
-            {
-                editor = new GH_DocumentEditor();
-            }
-            finally
-            {
-                Directory.Delete(tutorials, true);
-            }
-
+            var editor = GhHost.Editor;
             var menu = editor.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(x => x.Text == "Cyclops");
             var items = menu.DropDownItems.OfType<ToolStripMenuItem>().ToList();
             Assert.Equal(new[] { "Documentation...", "About...", "Check for Updates...", "Tutorial Files" }, items.Select(x => x.Text));
@@ -225,7 +210,7 @@ namespace Cyclops.Tests
                 "Cyclops Terms of Use Error: Failed to open Terms of Use:\nCannot find the specified file"
             }, errors);
             Assert.Equal("-PackageManager Search Cyclops", RhinoApp.Scripts.Last());
-            Assert.Equal(new[] { tutorial }, editor.OpenRequests);
+            Assert.Equal(new[] { GhHost.Tutorial }, editor.OpenRequests);
         }
     }
 }
