@@ -57,7 +57,7 @@ namespace Cyclops.GH.Load
             IGH_Param param;
             if (type.GetCustomAttribute<ParamAttribute>(false) != null)
                 param = (IGH_Param)(IsInput && !(this is CyclopsGhInputOutputParam)
-                    ? Activator.CreateInstance(typeof(CyclopsPersistentParam<>).MakeGenericType(type), DefaultValue is Missing ? new object[0] : new[] { DefaultValue })
+                    ? Activator.CreateInstance(typeof(CyclopsPersistentParam<>).MakeGenericType(type), DefaultValue)
                     : Activator.CreateInstance(typeof(CyclopsParam<>).MakeGenericType(type)));
             else
             {
