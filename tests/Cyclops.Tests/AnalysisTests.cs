@@ -19,10 +19,10 @@ namespace Cyclops.Tests
     public class AnalysisTests
     {
         private static readonly Location London = new Location(51.48, 0);
-        private static readonly TimePattern Midsummer = new TimePattern(new DateTime(2001, 6, 21, 0, 0, 0), new DateTime(2001, 6, 22, 0, 0, 0));
-        private static readonly DateTime Noon = new DateTime(2001, 6, 21, 12, 30, 0);
-        private static readonly Lazy<Hemisphere> Dome = new Lazy<Hemisphere>(() => new Hemisphere(145));
-        private static readonly Lazy<Weather> GeneratedWeather = new Lazy<Weather>(ReadGeneratedEpw);
+        internal static readonly TimePattern Midsummer = new TimePattern(new DateTime(2001, 6, 21, 0, 0, 0), new DateTime(2001, 6, 22, 0, 0, 0));
+        internal static readonly DateTime Noon = new DateTime(2001, 6, 21, 12, 30, 0);
+        internal static readonly Lazy<Hemisphere> Dome = new Lazy<Hemisphere>(() => new Hemisphere(145));
+        internal static readonly Lazy<Weather> GeneratedWeather = new Lazy<Weather>(() => new Weather(WriteGeneratedEpw(), Vector3d.YAxis, LuminousEfficacyModel.AllWeatherEfficacyModel));
 
         // An up-facing point 4 m above a closed 2 m box, and one inside the box.
         private static readonly List<AnalysisPoint> OpenAndEnclosed = new List<AnalysisPoint> { Point(0, 0, 5), Point(0, 0, 0) };
@@ -32,16 +32,16 @@ namespace Cyclops.Tests
             return new AnalysisPoint(new Point3d(x, y, z), new Vector3d(dx, dy, dz));
         }
 
-        private static GeometryGroup Box(string name, IntersectionType type = IntersectionType.Target, double x = 0)
+        internal static GeometryGroup Box(string name, IntersectionType type = IntersectionType.Target, double x = 0)
         {
             var mesh = Mesh.CreateFromBox(new Box(Plane.XY, new Interval(x - 1, x + 1), new Interval(-1, 1), new Interval(-1, 1)));
             return new GeometryGroup(name, new List<Geometry> { new Geometry(mesh, "Concrete", 0) }, new VisibilityMask(),
                 new List<Transform> { new Transform() }, type);
         }
 
-        private static SunRig MidsummerSunRig() => new SunRig(Vector3d.YAxis, London, Midsummer);
+        internal static SunRig MidsummerSunRig() => new SunRig(Vector3d.YAxis, London, Midsummer);
 
-        private static SunRig NoonSunRig() => new SunRig(Vector3d.YAxis, London, new TimePattern(new List<DateTime> { Noon }));
+        internal static SunRig NoonSunRig() => new SunRig(Vector3d.YAxis, London, new TimePattern(new List<DateTime> { Noon }));
 
         private static SkySeries Series(Weather weather) => new SkySeries(weather, Dome.Value, Midsummer, 0.2f, LuminanceComponents.DirectAndDiffuse);
 
@@ -60,7 +60,7 @@ namespace Cyclops.Tests
         }
 
         // London, GMT; 100 W/m2 diffuse and 500 W/m2 direct normal from 06:30 to 17:30 every day, night otherwise.
-        private static Weather ReadGeneratedEpw()
+        internal static string WriteGeneratedEpw()
         {
             var lines = new List<string> { "LOCATION,Generated,-,-,-,000000,51.48,0,0,10", "DATA PERIODS,1,1,Data,Monday,1/1,12/31" };
             for (var time = new DateTime(2001, 1, 1); time.Year == 2001; time = time.AddHours(1))
@@ -69,16 +69,9 @@ namespace Cyclops.Tests
                 lines.Add($"2001,{time.Month},{time.Day},{time.Hour + 1},60,-,15,10,70,101325,0,0,300,0,{500 * light},{100 * light}," +
                           "0,0,0,0,180,2,5,5,20,77777,9,999999999,10,0.1,0,88");
             }
-            var path = Path.GetTempFileName();
-            try
-            {
-                File.WriteAllLines(path, lines);
-                return new Weather(path, Vector3d.YAxis, LuminousEfficacyModel.AllWeatherEfficacyModel);
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+            var path = Path.Combine(Directory.CreateDirectory(GhHost.ConfigFolder).FullName, "generated.epw");
+            File.WriteAllLines(path, lines);
+            return path;
         }
 
         [Fact]

@@ -18,17 +18,13 @@ using GH_IO.Serialization;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Xunit;
+using static Cyclops.Tests.AnalysisTests;
 using RG = Rhino.Geometry;
 
 namespace Cyclops.Tests
 {
     public class MethodComponentTests
     {
-        private static readonly DateTime Noon = new DateTime(2001, 6, 21, 12, 30, 0);
-        private static readonly TimePattern Midsummer = new TimePattern(new DateTime(2001, 6, 21, 0, 0, 0), new DateTime(2001, 6, 22, 0, 0, 0));
-        private static readonly Lazy<Hemisphere> Dome = new Lazy<Hemisphere>(() => new Hemisphere(145));
-        private static readonly Lazy<string> Epw = new Lazy<string>(WriteEpw);
-        private static readonly Lazy<Weather> Sunny = new Lazy<Weather>(() => new Weather(Epw.Value, Vector3d.YAxis, LuminousEfficacyModel.AllWeatherEfficacyModel));
         private static readonly Lazy<List<ShadingMask>> Masks = new Lazy<List<ShadingMask>>(() =>
         {
             ShadingMaskAnalysis.RunShadingMaskAnalysis(null, new List<SceneObject> { Box("box") }, Points(), Dome.Value,
@@ -41,32 +37,6 @@ namespace Cyclops.Tests
         {
             new AnalysisPoint(new Point3d(0, 0, 5), Vector3d.ZAxis), new AnalysisPoint(new Point3d(), Vector3d.ZAxis)
         };
-
-        private static GeometryGroup Box(string name, IntersectionType type = IntersectionType.Target, double x = 0)
-        {
-            var mesh = Mesh.CreateFromBox(new Box(Plane.XY, new Interval(x - 1, x + 1), new Interval(-1, 1), new Interval(-1, 1)));
-            return new GeometryGroup(name, new List<Geometry> { new Geometry(mesh, "Concrete", 0) }, new VisibilityMask(),
-                new List<Transform> { new Transform() }, type);
-        }
-
-        private static SunRig MidsummerSunRig() => new SunRig(Vector3d.YAxis, new Location(), Midsummer);
-
-        private static SunRig NoonSunRig() => new SunRig(Vector3d.YAxis, new Location(), new TimePattern(new List<DateTime> { Noon }));
-
-        // London, GMT; 100 W/m2 diffuse and 500 W/m2 direct normal from 06:30 to 17:30 every day, night otherwise.
-        private static string WriteEpw()
-        {
-            var lines = new List<string> { "LOCATION,Generated,-,-,-,000000,51.48,0,0,10", "DATA PERIODS,1,1,Data,Monday,1/1,12/31" };
-            for (var time = new DateTime(2001, 1, 1); time.Year == 2001; time = time.AddHours(1))
-            {
-                var light = time.Hour >= 6 && time.Hour < 18 ? 1 : 0;
-                lines.Add($"2001,{time.Month},{time.Day},{time.Hour + 1},60,-,15,10,70,101325,0,0,300,0,{500 * light},{100 * light}," +
-                          "0,0,0,0,180,2,5,5,20,77777,9,999999999,10,0.1,0,88");
-            }
-            var path = Path.Combine(Directory.CreateDirectory(GhHost.ConfigFolder).FullName, "generated.epw");
-            File.WriteAllLines(path, lines);
-            return path;
-        }
 
         private static void Wire(GH_Component from, string output, GH_Component to, string input) =>
             to.Params.Input.First(x => x.Name == input).AddSource(from.Params.Output.First(x => x.Name == output));
@@ -216,7 +186,7 @@ namespace Cyclops.Tests
         [Fact]
         public void WeatherReadsAnEpwFile()
         {
-            var component = Make("Weather", null, ("Path", Epw.Value));
+            var component = Make("Weather", null, ("Path", WriteGeneratedEpw()));
 
             var weather = Single<Weather>(component, "Weather");
             Assert.Equal(8760, weather.WeatherData.Count);
@@ -226,13 +196,13 @@ namespace Cyclops.Tests
         [Fact]
         public void SkyInstancesComeFromWeatherIrradianceOrASkyType()
         {
-            var weather = Make("Sky Instance", "From Weather Data", ("Weather", Sunny.Value), ("Hemisphere", Dome.Value), ("Date Time", Noon));
+            var weather = Make("Sky Instance", "From Weather Data", ("Weather", GeneratedWeather.Value), ("Hemisphere", Dome.Value), ("Date Time", Noon));
             var measured = Make("Sky Instance", "From Direct and Diffuse", ("Direct", 500), ("Diffuse", 100), ("Sun Rig", NoonSunRig()), ("Hemisphere", Dome.Value));
             var cie = Make("Sky Instance", "From CIE Sky Type", ("Sky Type", nameof(SkyType.S01_CIEStandardOvercastSky)), ("Sun Rig", NoonSunRig()),
                 ("Hemisphere", Dome.Value), ("Ground Reflectance", 0));
 
             var fromWeather = Single<SkyInstance>(weather, "Sky Instance");
-            Assert.True(fromWeather.EpsilonEquals(new SkyInstance(Sunny.Value, Dome.Value, Noon, 0.2f, LuminanceComponents.DirectAndDiffuse), 1e-3));
+            Assert.True(fromWeather.EpsilonEquals(new SkyInstance(GeneratedWeather.Value, Dome.Value, Noon, 0.2f, LuminanceComponents.DirectAndDiffuse), 1e-3));
             Assert.True(Single<SkyInstance>(measured, "Sky Instance").EpsilonEquals(new SkyInstance(500, 100, NoonSunRig(), Dome.Value), 1e-3));
             var overcast = Single<SkyInstance>(cie, "Sky Instance");
             Assert.True(overcast.EpsilonEquals(new SkyInstance(SkyType.S01_CIEStandardOvercastSky, NoonSunRig(), Dome.Value, 0), 1e-3));
@@ -242,11 +212,11 @@ namespace Cyclops.Tests
         [Fact]
         public void SkySeriesCoversTheTimePattern()
         {
-            var component = Make("Sky Series", null, ("Weather", Sunny.Value), ("Hemisphere", Dome.Value), ("Time Pattern", Midsummer));
+            var component = Make("Sky Series", null, ("Weather", GeneratedWeather.Value), ("Hemisphere", Dome.Value), ("Time Pattern", Midsummer));
 
             var series = Single<SkySeries>(component, "Sky Series");
             Assert.Equal(24, series.Skies.Count);
-            Assert.True(series.Skies[12].EpsilonEquals(new SkyInstance(Sunny.Value, Dome.Value, Noon, 0.2f, LuminanceComponents.DirectAndDiffuse), 1e-3));
+            Assert.True(series.Skies[12].EpsilonEquals(new SkyInstance(GeneratedWeather.Value, Dome.Value, Noon, 0.2f, LuminanceComponents.DirectAndDiffuse), 1e-3));
         }
 
         [Fact]
@@ -289,7 +259,7 @@ namespace Cyclops.Tests
         [Fact]
         public void RadiationAnalysisSumsTheSkiesOverTheMasks()
         {
-            var series = new SkySeries(Sunny.Value, Dome.Value, Midsummer, 0.2f, LuminanceComponents.DirectAndDiffuse);
+            var series = new SkySeries(GeneratedWeather.Value, Dome.Value, Midsummer, 0.2f, LuminanceComponents.DirectAndDiffuse);
             var sky = new SkyInstance(500, 100, NoonSunRig(), Dome.Value);
             var cumulative = Make("Radiation Analysis", "Cumulative Radiation", ("Shading Masks", Masks.Value), ("Sky Series", series));
             var pointInTime = Make("Radiation Analysis", "Point In Time Irradiance", ("Shading Masks", Masks.Value), ("Sky Instance", sky));
@@ -303,7 +273,7 @@ namespace Cyclops.Tests
         [Fact]
         public void DaylightAnalysisMethodsRateTheMasks()
         {
-            var series = new SkySeries(Sunny.Value, Dome.Value, Midsummer, 0.2f, LuminanceComponents.DirectAndDiffuse);
+            var series = new SkySeries(GeneratedWeather.Value, Dome.Value, Midsummer, 0.2f, LuminanceComponents.DirectAndDiffuse);
             var sky = new SkyInstance(SkyType.S12_CIEStandardClearSky_LowTurbidity, NoonSunRig(), Dome.Value);
             var masks = Masks.Value;
             GH_Component Analysis(string method, params (string, object)[] inputs) => Make("Daylight Analysis", method, inputs.Append(("Shading Masks", masks)).ToArray());
