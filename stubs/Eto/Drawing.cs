@@ -1,4 +1,4 @@
-// Eto.Drawing: the colours, geometry, fonts, images and graphics the plug-in's dialogs use, over System.Drawing.
+// Small replacement of Eto.Drawing handing on to System.Drawing: the colours, geometry, fonts, images and graphics the plug-in's dialogs use.
 using System;
 using System.IO;
 using SD = System.Drawing;

@@ -1,4 +1,4 @@
-// Eto.Forms: the windows, layouts and controls the plug-in's dialogs use, each over its Windows Forms counterpart.
+// Small replacement of Eto.Forms handing on to Windows Forms: the windows, layouts and controls the plug-in's dialogs use.
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
