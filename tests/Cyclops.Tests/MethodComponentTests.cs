@@ -181,6 +181,10 @@ namespace Cyclops.Tests
             Wire(component, "Hemisphere", mesh, "Hemisphere");
             var colours = Single<RG.Mesh>(mesh, "Mesh").VertexColors;
             Assert.Equal((Color.Red.ToArgb(), Color.Blue.ToArgb()), (colours[0].ToArgb(), colours.Last().ToArgb()));
+
+            // Without parameters the gradient has nothing to sample: the mesh is not coloured.
+            mesh.Params.Input.Single(x => x.Name == "Parameters").RemoveAllSources();
+            Assert.Empty(Single<RG.Mesh>(mesh, "Mesh").VertexColors);
         }
 
         [Fact]

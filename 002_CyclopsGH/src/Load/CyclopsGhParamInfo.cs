@@ -110,6 +110,9 @@ namespace Cyclops.GH.Load
 
         public object ConvertFromGhDataList(List<IGH_Goo> data)
         {
+            if (data.Count == 0 && DefaultValue == null)
+                return null;
+
             var values = data.Select(x => ConvertFromGhData(x?.ScriptVariable())).ToList();
             if (Type.IsArray)
             {
