@@ -59,17 +59,17 @@ namespace Cyclops.Tests
             Assert.InRange(actual, expected - relative * Math.Abs(expected), expected + relative * Math.Abs(expected));
         }
 
-        // London, GMT; 100 W/m2 diffuse and 500 W/m2 direct normal from 06:30 to 17:30 every day, night otherwise.
-        internal static string WriteGeneratedEpw()
+        // London, GMT, unless told otherwise; 100 W/m2 diffuse and 500 W/m2 direct normal from 06:30 to 17:30 every day, night otherwise.
+        internal static string WriteGeneratedEpw(string location = "Generated,-,-,-,000000,51.48,0,0,10")
         {
-            var lines = new List<string> { "LOCATION,Generated,-,-,-,000000,51.48,0,0,10", "DATA PERIODS,1,1,Data,Monday,1/1,12/31" };
+            var lines = new List<string> { "LOCATION," + location, "DATA PERIODS,1,1,Data,Monday,1/1,12/31" };
             for (var time = new DateTime(2001, 1, 1); time.Year == 2001; time = time.AddHours(1))
             {
                 var light = time.Hour >= 6 && time.Hour < 18 ? 1 : 0;
                 lines.Add($"2001,{time.Month},{time.Day},{time.Hour + 1},60,-,15,10,70,101325,0,0,300,0,{500 * light},{100 * light}," +
                           "0,0,0,0,180,2,5,5,20,77777,9,999999999,10,0.1,0,88");
             }
-            var path = Path.Combine(Directory.CreateDirectory(GhHost.ConfigFolder).FullName, "generated.epw");
+            var path = Path.Combine(Directory.CreateDirectory(GhHost.ConfigFolder).FullName, location.Split(',')[0] + ".epw");
             File.WriteAllLines(path, lines);
             return path;
         }

@@ -143,6 +143,9 @@ namespace Cyclops.Tests
             var hours = Single<TimePattern>(hoy, "Time Pattern");
             Assert.Equal((new DateTime(2001, 1, 1, 0, 30, 0), new DateTime(2001, 1, 2, 0, 0, 0), TimeSpan.FromMinutes(30)), (hours.DateTimes[0], hours.DateTimes[1], hours.TimeSpan));
             Assert.Equal(3, Single<TimePattern>(merge, "Time Pattern").DateTimes.Length);
+            var series = Make("Sky Series", null, ("Weather", GeneratedWeather.Value), ("Hemisphere", Dome.Value));
+            Wire(merge, "Time Pattern", series, "Time Pattern");
+            Assert.Equal(3, Single<SkySeries>(series, "Sky Series").Skies.Count); // merged custom date times are interpolated
             Assert.Equal(2 * 8760, Single<TimePattern>(year, "Time Pattern").DateTimes.Length);
         }
 
@@ -164,6 +167,21 @@ namespace Cyclops.Tests
             Assert.NotEmpty(GhHost.Output(geometry, "Compass").OfType<RG.Curve>());
             Assert.Contains(GhHost.Output(geometry, "Compass Text").OfType<Text3d>(), t => t.Text == "N");
             Assert.IsAssignableFrom<RG.Curve>(Assert.Single(GhHost.Output(geometry, "Cut Off Curve")));
+
+            // In a half-hour time zone the analemmas still pass through the suns on the hour.
+            var onTheHour = new TimePattern(new List<DateTime> { new DateTime(2001, 3, 21, 9, 0, 0), new DateTime(2001, 6, 21, 12, 0, 0), new DateTime(2001, 12, 21, 15, 0, 0) });
+            var delhi = Make("Sun Rig", "Sun Rig", ("Location", new Location(28.6, 77.2, 5.5, "India", "Delhi", "New Delhi")), ("Time Pattern", onTheHour));
+            var delhiGeometry = GhHost.Place("Sun Rig", "Sun Rig Geometry");
+            Wire(delhi, "Sun Rig", delhiGeometry, "Sun Rig");
+            GhHost.Solve(delhi, "Sun Rig");
+            var suns = GhHost.Solve(delhiGeometry, "Sun Positions").Cast<RG.Point3d>().ToList();
+            var analemmaPoints = GhHost.Output(delhiGeometry, "Analemmas").Cast<RG.Curve>().SelectMany(c =>
+            {
+                c.TryGetPolyline(out var line);
+                return line;
+            }).ToList();
+            Assert.Equal(3, suns.Count);
+            Assert.All(suns, p => Assert.InRange(analemmaPoints.Min(a => a.DistanceTo(p)), 0, 0.3));
         }
 
         [Fact]
@@ -195,6 +213,11 @@ namespace Cyclops.Tests
             var weather = Single<Weather>(component, "Weather");
             Assert.Equal(8760, weather.WeatherData.Count);
             Assert.Equal(500, weather.WeatherData[Noon].Item1.DirectNormalRadiation);
+
+            // New Delhi keeps its half-hour time zone: solar noon is near 12:23, so the sun is higher at 12:30 than at 11:30.
+            var delhi = Single<Weather>(Make("Weather", null, ("Path", WriteGeneratedEpw("New Delhi,Delhi,IND,-,421820,28.58,77.2,5.5,216"))), "Weather");
+            var midsummer = (172 - 1) * 24;
+            Assert.True(delhi.SunRig.SunDirections[midsummer + 12].Z > delhi.SunRig.SunDirections[midsummer + 11].Z);
         }
 
         [Fact]
@@ -211,6 +234,13 @@ namespace Cyclops.Tests
             var overcast = Single<SkyInstance>(cie, "Sky Instance");
             Assert.True(overcast.EpsilonEquals(new SkyInstance(SkyType.S01_CIEStandardOvercastSky, NoonSunRig(), Dome.Value, 0), 1e-3));
             Assert.Equal(0, overcast.GroundLuminance.TotalLuminance);
+
+            // Of a rig's suns, the one above the cut off lights the sky, at its own date time.
+            var midnightAndNoon = new TimePattern(new List<DateTime> { new DateTime(2001, 6, 21, 0, 30, 0), new DateTime(2001, 6, 21, 12, 0, 0) });
+            var noon = new TimePattern(new List<DateTime> { new DateTime(2001, 6, 21, 12, 0, 0) });
+            var oneSunUp = Make("Sky Instance", "From Direct and Diffuse", ("Direct", 600), ("Diffuse", 100), ("Sun Rig", new SunRig(Vector3d.YAxis, new Location(), midnightAndNoon)),
+                ("Hemisphere", Dome.Value));
+            Assert.True(Single<SkyInstance>(oneSunUp, "Sky Instance").EpsilonEquals(new SkyInstance(600, 100, new SunRig(Vector3d.YAxis, new Location(), noon), Dome.Value), 1e-3));
         }
 
         [Fact]

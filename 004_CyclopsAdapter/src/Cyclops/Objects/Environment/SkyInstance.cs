@@ -174,9 +174,9 @@ namespace Cyclops.Objects.Environment {
             var luminanceCell = new LuminanceCell[Hemisphere.HemisphereCells.Length];
             var groundLuminanceCell = new LuminanceCell[1];
 
-            var sunDirection = new[] { sunRig.SunDirections[0] };
+            var sunDirection = new[] { sunRig.SunDirectionsAboveCutOff[0] };
 
-            var datetimes = new[] { sunRig.TimePattern.DateTimes[0] };
+            var datetimes = new[] { sunRig.DateTimesAboveCutOff[0] };
 
             using (CoreEdit edit = new CoreEdit()) {
 
