@@ -834,20 +834,6 @@ int32_t CoreGetSunlightObstructionAnalysisResults(float *result, int32_t index)
     return 0;
 }
 
-int32_t CoreGetMaterialInfo(int32_t *nameLength)
-{
-    if (!active) return fail("No scene is active.");
-    for (int i = 0; i < active->materialCount; i++) nameLength[i] = (int32_t)strlen(active->materials[i].name);
-    return 0;
-}
-
-int32_t CoreGetMaterialName(uint8_t *name, int32_t index)
-{
-    if (!active || index < 0 || index >= active->materialCount) return fail("There is no material %d.", index);
-    memcpy(name, active->materials[index].name, strlen(active->materials[index].name));
-    return 0;
-}
-
 int32_t CoreGetObstructionGeometryGroupInfo(int32_t *meshCount, int32_t *nameLength)
 {
     Group *g;

@@ -72,11 +72,6 @@ namespace Grasshopper.Kernel
         Abort
     }
 
-    public enum GH_ObjectType
-    {
-        CompiledObject
-    }
-
     public enum GH_ParamAccess
     {
         item,
@@ -133,11 +128,7 @@ namespace Grasshopper.Kernel
         Guid Guid { get; }
         IGH_InstanceDescription Desc { get; }
         GH_Exposure Exposure { get; }
-        Bitmap Icon { get; }
-        GH_ObjectType Kind { get; }
         Guid LibraryGuid { get; }
-        string Location { get; }
-        bool Obsolete { get; }
         Type Type { get; }
         IGH_DocumentObject CreateInstance();
     }
@@ -171,8 +162,6 @@ namespace Grasshopper.Kernel
         public Bitmap GetCategoryIcon(string category) => _icons.TryGetValue(category, out var icon) ? icon : null;
 
         public void AddCategorySymbolName(string category, char symbol) => _symbols[category] = symbol;
-
-        public char GetCategorySymbolName(string category) => _symbols.TryGetValue(category, out var symbol) ? symbol : '\0';
     }
 
     public interface IGH_InstanceDescription
@@ -217,8 +206,6 @@ namespace Grasshopper.Kernel
         IGH_Attributes Attributes { get; set; }
         Guid ComponentGuid { get; }
         GH_Exposure Exposure { get; }
-        bool Obsolete { get; }
-        Bitmap Icon_24x24 { get; }
         void CreateAttributes();
         bool AppendMenuItems(ToolStripDropDown menu);
         void ExpireSolution(bool recompute);
@@ -261,7 +248,6 @@ namespace Grasshopper.Kernel
         public virtual GH_Exposure Exposure => GH_Exposure.primary;
         public virtual bool Obsolete => false;
         protected virtual Bitmap Icon => null;
-        public Bitmap Icon_24x24 => Icon;
 
         public IGH_Attributes Attributes
         {

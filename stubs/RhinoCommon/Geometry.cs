@@ -305,11 +305,9 @@ namespace Rhino.Geometry
     {
         public Sphere(Plane equatorialPlane, double radius)
         {
-            EquatorialPlane = equatorialPlane;
             Radius = radius;
         }
 
-        public Plane EquatorialPlane { get; }
         public double Radius { get; }
     }
 

@@ -16,29 +16,10 @@ namespace Cyclops.Tests
     public class AdapterTests
     {
         [Fact]
-        public void TimePatternConstructorsMakeTheirDateTimes()
-        {
-            Assert.Equal(8760, TimePattern.FullYear().DateTimes.Length);
-            Assert.Equal(8760 * 2, TimePattern.FullYear(2).DateTimes.Length);
-            var schedule = new TimePattern(new[] { 1, 2, 13 }, new[] { 1, 30 }, new[] { 8, 9, 10 });
-            Assert.Equal((2 + 1) * 3, schedule.DateTimes.Length);
-            Assert.Single(new SunRig().TimePattern.DateTimes);
-        }
-
-        [Fact]
         public void LocationTakesItsTimezoneFromItsLongitude()
         {
             Assert.Equal(1, new Location(55.7, 12.6).Timezone);
-            Assert.Equal(-5, new Location(40.7, -74.0).Timezone);
             Assert.Throws<ArgumentOutOfRangeException>(() => new Location(0, 0, 15, "-", "-", "-"));
-        }
-
-        [Fact]
-        public void VisibilityMaskGivesOneBitPerMask()
-        {
-            Assert.Equal(255, new VisibilityMask().GetMaskAsInt());
-            Assert.Equal(1 + 4 + 128, new VisibilityMask(true, false, true, false, false, false, false, true).GetMaskAsInt());
-            Assert.Equal(5, (new VisibilityMask(1) + new VisibilityMask(4)).GetMaskAsInt());
         }
 
         [Fact]

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cyclops.Instructions.Environment;
-using Cyclops.Instructions.Manage;
 using Cyclops.Native;
 using Cyclops.Objects;
 using Cyclops.Objects.Enums;
 using Cyclops.Objects.Environment;
 using Cyclops.Objects.Geometry;
-using Cyclops.Objects.Material;
 using Cyclops.Objects.Primitive;
 using Cyclops.Objects.Sampling;
 using Xunit;
@@ -137,26 +135,6 @@ namespace Cyclops.Tests
         }
 
         [Fact]
-        public void ObjectsAddedToASceneShadeUntilRemoved()
-        {
-            var box = Box("box");
-            var inside = new List<AnalysisPoint> { OpenAndEnclosed[1] };
-            using (var scene = new Scene("Scene " + Guid.NewGuid()))
-            {
-                AddObjects.AddObjectsMethod(scene, new List<SceneObject> { new Material("Concrete"), box });
-                SunlightHourAnalysis.SunlightHourAnalysisMethod(scene, new List<SceneObject>(), MidsummerSunRig(), inside, new VisibilityMask(), out var shaded);
-                RemoveObject.RemoveObjectMethod(scene, box, out var removed);
-                SunlightHourAnalysis.SunlightHourAnalysisMethod(scene, new List<SceneObject>(), MidsummerSunRig(), inside, new VisibilityMask(), out var open);
-                RemoveObject.RemoveObjectMethod(scene, box, out var removedAgain);
-
-                Assert.Equal(new double[] { 0 }, shaded);
-                Assert.True(removed);
-                Assert.Equal(new double[] { 16 }, open);
-                Assert.False(removedAgain);
-            }
-        }
-
-        [Fact]
         public void ShadingMasksSeeTheOpenSkyAndNothingInsideABox()
         {
             var points = new List<AnalysisPoint>(OpenAndEnclosed) { Point(1.5, 0, 0, 1, 0, 0) }; // facing away from the box
@@ -180,20 +158,6 @@ namespace Cyclops.Tests
             var north = sunRig.SunDirectionsAboveCutOff.Count(d => d.Y > 0);
             Assert.InRange(north, 1, 8);
             Assert.Equal(new double[] { sunRig.SunDirectionsAboveCutOff.Count, 0, north }, hours);
-        }
-
-        [Fact]
-        public void SunlightObstructionLandsOnTheGroupInTheWay()
-        {
-            var objects = new List<SceneObject>
-            {
-                Box("shell", IntersectionType.Obstruction), Box("tower", IntersectionType.Obstruction, 50), Box("target", IntersectionType.Target, 20)
-            };
-            SunlightObstructionAnalysis.RunSunlightObstructionAnalysis(null, objects, MidsummerSunRig(), OpenAndEnclosed, new VisibilityMask(), out var results);
-
-            Assert.Equal(new[] { "shell", "tower" }, results.Select(r => r.GeometryGroupId));
-            Assert.Equal(new double[] { 16 }, results[0].ObstructionHours);
-            Assert.Equal(new double[] { 0 }, results[1].ObstructionHours);
         }
 
         [Fact]

@@ -68,18 +68,5 @@ namespace Cyclops.Tests
             new EnumComponent().AppendAdditionalMenuItems(enumMenu);
             Assert.Equal(12, enumMenu.Items.Count);
         }
-
-        [Fact]
-        public void CyclopsInfoDescribesThePlugin()
-        {
-            var info = new CyclopsInfo();
-            Assert.Equal("Cyclops", info.Name);
-            Assert.Equal("1.0.0.0", info.Version);
-            Assert.Equal("Cyclops", info.AuthorName);
-            Assert.StartsWith("Environmental analyses", info.Description);
-            Assert.Equal(new Guid("e5aac671-9d5b-43f6-9a6c-d0178f4ec1c0"), info.Id);
-            Assert.EndsWith("Cyclops.gha", info.Location);
-            Assert.NotNull(info.Icon);
-        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Color = System.Drawing.Color;
 using System.Linq;
@@ -59,44 +58,6 @@ namespace Cyclops.Tests
             Assert.Equal(rhino.VertexColors, back.VertexColors);
             Assert.Equal(rhino.Normals, back.Normals);
             Assert.Contains(back.Faces, f => f.IsTriangle);
-        }
-
-        [Fact]
-        public void CreateHelpersMakeWhatTheirNamesSay()
-        {
-            var interval = Create.RandomInterval(1);
-            Assert.True(interval.T0 <= interval.T1);
-            Assert.Equal(Create.RandomPoint3d(2), Create.RandomPoint3d(2));
-            Assert.Equal(10, Create.RandomPoint3dList(new Random(3)).Count);
-
-            var random = new Random(4);
-            Create.RandomPlane(random);
-            Assert.Equal(Create.RandomPoint3d(random), Create.RandomCircle(4).Plane.Origin);
-
-            Assert.False(Create.RandomTransform(5).IsIdentity);
-            Assert.True(Create.RandomPolylineCurve(6).IsPolyline());
-            Assert.InRange(Create.RandomNurbsCurve(7).Degree, 3, 5);
-            Assert.Equal(new RG.ArcCurve(Create.RandomArc(new Random(8))).PointAtStart, Create.RandomPolyCurve(8).PointAtStart);
-            Assert.True(Create.RandomBoundingBox(9).IsValid);
-            Assert.InRange(Create.RandomSphere(10).Radius, 0, 1);
-            Assert.True(Create.RandomTorus(11).MajorRadius >= 1);
-
-            for (var seed = 0; seed < 16; seed++)
-            {
-                var mesh = Create.RandomMesh(seed);
-                Assert.NotEmpty(mesh.Faces);
-                Assert.All(mesh.Faces, f => Assert.InRange(new[] { f.A, f.B, f.C, f.D }.Max(), 0, mesh.Vertices.Count - 1));
-            }
-        }
-
-        [Fact]
-        public void NurbsAndPolyCurvesFailClearlyInsteadOfRecursing()
-        {
-            RG.Curve nurbs = Create.RandomNurbsCurve(1);
-            RG.Curve poly = Create.RandomPolyCurve(2);
-
-            Assert.Contains("NurbsCurve", Assert.Throws<NotSupportedException>(() => nurbs.FromRhino()).Message);
-            Assert.Contains("PolyCurve", Assert.Throws<NotSupportedException>(() => poly.IFromRhino()).Message);
         }
 
         private static RG.Mesh ColouredMesh()

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using Grasshopper.Kernel;
 
 namespace Cyclops.GH.Load
@@ -24,15 +23,7 @@ namespace Cyclops.GH.Load
 
         public GH_Exposure Exposure => _object.Exposure;
 
-        public Bitmap Icon => _object.Icon_24x24;
-
-        public GH_ObjectType Kind => GH_ObjectType.CompiledObject;
-
         public Guid LibraryGuid => _info.Id;
-
-        public string Location => _info.Location;
-
-        public bool Obsolete => _object.Obsolete;
 
         public Type Type => _object.GetType();
 
