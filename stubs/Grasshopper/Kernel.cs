@@ -137,7 +137,6 @@ namespace Grasshopper.Kernel
     {
         private readonly List<IGH_ObjectProxy> _proxies = new List<IGH_ObjectProxy>();
         private readonly Dictionary<string, Bitmap> _icons = new Dictionary<string, Bitmap>();
-        private readonly Dictionary<string, char> _symbols = new Dictionary<string, char>();
 
         // The loaded plug-in libraries; the host adds each library's GH_AssemblyInfo when it loads it.
         public IList<GH_AssemblyInfo> Libraries { get; } = new List<GH_AssemblyInfo>();
@@ -161,7 +160,10 @@ namespace Grasshopper.Kernel
 
         public Bitmap GetCategoryIcon(string category) => _icons.TryGetValue(category, out var icon) ? icon : null;
 
-        public void AddCategorySymbolName(string category, char symbol) => _symbols[category] = symbol;
+        // There is no ribbon here to show a category's symbol.
+        public void AddCategorySymbolName(string category, char symbol)
+        {
+        }
     }
 
     public interface IGH_InstanceDescription
