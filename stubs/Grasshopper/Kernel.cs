@@ -476,12 +476,16 @@ namespace Grasshopper.Kernel
         private readonly List<IGH_DocumentObject> _objects = new List<IGH_DocumentObject>();
         private bool _solving;
         private bool _again;
+        private GH_ScheduleDelegate _scheduled;
+
+        public delegate void GH_ScheduleDelegate(GH_Document document);
 
         public IList<IGH_DocumentObject> Objects => _objects.AsReadOnly();
 
         // update: expire the object and solve the document.
         public bool AddObject(IGH_DocumentObject obj, bool update)
         {
+            RefuseWhileSolving();
             if (obj == null || _objects.Contains(obj)) return false;
             _objects.Add(obj);
             if (obj is GH_DocumentObject documentObject) documentObject.m_document = this;
@@ -494,6 +498,7 @@ namespace Grasshopper.Kernel
 
         public bool RemoveObject(IGH_DocumentObject obj, bool update)
         {
+            RefuseWhileSolving();
             if (!_objects.Remove(obj)) return false;
             if (obj is GH_ActiveObject active)
             {
@@ -536,6 +541,24 @@ namespace Grasshopper.Kernel
             {
                 _solving = false;
             }
+            var scheduled = _scheduled;
+            _scheduled = null;
+            if (scheduled == null) return;
+            scheduled(this);
+            NewSolution(false);
+        }
+
+        // The delay is not waited for: the callback runs as soon as no solution is running, then the document solves.
+        public void ScheduleSolution(int delay, GH_ScheduleDelegate callback)
+        {
+            _scheduled += callback;
+            if (!_solving) NewSolution(false);
+        }
+
+        // The solver walks the objects, so none is added or removed while the document solves.
+        private void RefuseWhileSolving()
+        {
+            if (_solving) throw new InvalidOperationException("The document cannot change while a solution is running.");
         }
 
         private static void Solve(GH_ActiveObject obj)

@@ -205,6 +205,16 @@ namespace Cyclops.Tests
             Assert.Equal(new object[] { 3.0 }, GhHost.Output(filter, "Obstructed Hours"));
 
             Assert.Equal("Update", ((ComponentButtonAttributes)filter.Attributes).ButtonText);
+            // The dark button shows over the light component body, drawn after the wires.
+            var box = filter.Attributes.Bounds;
+            using (var bitmap = new Bitmap((int)box.Width + 10, (int)box.Height + 10))
+            using (canvas.Graphics = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                canvas.Graphics.TranslateTransform(5 - box.X, 5 - box.Y);
+                filter.Attributes.RenderToCanvas(canvas, GH_CanvasChannel.Wires);
+                filter.Attributes.RenderToCanvas(canvas, GH_CanvasChannel.Objects);
+                Assert.InRange(bitmap.GetPixel(5 + (int)box.Width / 5, (int)box.Height - 6).R, 0, 100);
+            }
             PressButton();
             Assert.DoesNotContain(names, document.Objects);
             names = Assert.IsType<GeneratedPropertyNames>(Assert.Single(filter.Params.Input[1].Sources));

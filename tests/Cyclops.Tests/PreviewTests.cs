@@ -194,7 +194,7 @@ namespace Cyclops.Tests
             // The analysis point's arrow and position, and the sun rig's suns, curves and texts, a group for each.
             Assert.Equal(2 + suns.Length + drawn["DrawCurve"].Count() + drawn["Draw3dText"].Count(), added.Count);
             Assert.Equal(2, doc.Groups.Added.Count);
-            Assert.Equal(added.Select(x => x.Id), doc.Groups.Added.SelectMany(x => x).Where(x => x != Guid.Empty));
+            Assert.Equal(added.Select(x => x.Id), doc.Groups.Added.SelectMany(x => x));
         }
     }
 }

@@ -139,6 +139,7 @@ namespace Cyclops.Tests
                 "consent: False, components: False, scripts: "
             }, seen[0]);
             Assert.Equal("consent: True, components: True, scripts: ", seen[1][1]);
+            Assert.Equal(160 / 255f, ColorHelpers.MultiplyColorChannels(Eto.Drawing.Color.FromArgb(200, 100, 50, 255)).R, 3);
         }
 
         [Fact]

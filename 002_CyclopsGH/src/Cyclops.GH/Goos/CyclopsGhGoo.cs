@@ -174,7 +174,7 @@ public sealed class CyclopsGhGoo<T> : GH_Goo<T>, IGH_PreviewData, IGH_BakeAwareD
         DisplayObject?.Display(args);
     }
 
-    public BoundingBox ClippingBox => DisplayObject?.BoundingBox ?? default;
+    public BoundingBox ClippingBox => DisplayObject?.BoundingBox ?? BoundingBox.Empty;
 
     #endregion
 

@@ -8,9 +8,9 @@ namespace Cyclops.Helpers
         // Scales the RGB channels by a factor, clamped to 0..255, fully opaque
         public static Color MultiplyColorChannels(Color baseColor, float factor = 0.8f)
         {
-            int r = (int)(baseColor.R * factor);
-            int g = (int)(baseColor.G * factor);
-            int b = (int)(baseColor.B * factor);
+            int r = (int)(baseColor.R * 255 * factor);
+            int g = (int)(baseColor.G * 255 * factor);
+            int b = (int)(baseColor.B * 255 * factor);
 
             r = Math.Max(0, Math.Min(255, r));
             g = Math.Max(0, Math.Min(255, g));

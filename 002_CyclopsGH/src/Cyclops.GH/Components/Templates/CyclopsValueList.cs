@@ -192,12 +192,12 @@ namespace Cyclops.GH.Components.Templates
             var testSize = new RectangleF((float) space.X, (float) space.Y, (float) 0, (float) space.Height);
             NameBounds = testSize;
             
-            if (Owner.Name == null)
+            if (Owner.NickName == null)
             {
                 return;
             }
             
-            var nameWidth = GH_FontServer.StringWidth(Owner.Name, GH_FontServer.Standard) + 5;
+            var nameWidth = GH_FontServer.StringWidth(Owner.NickName, GH_FontServer.Standard) + 5;
             
             space = Bounds;
             var adjustedPivot = new RectangleF((float) ((double) (float) space.X - (double) nameWidth), (float) space.Y, (float) nameWidth, (float) space.Height);
@@ -356,12 +356,13 @@ namespace Cyclops.GH.Components.Templates
                 pen.Dispose();
             }
             
-            graphics.DrawPolygon(new Pen(Color.FromArgb(GH_Canvas.ZoomFadeLow, GH_CapsuleRenderEngine.GetImpliedStyle(GH_Palette.Normal, this).Text), 1f)
+            using (var outline = new Pen(Color.FromArgb(GH_Canvas.ZoomFadeLow, GH_CapsuleRenderEngine.GetImpliedStyle(GH_Palette.Normal, this).Text), 1f)
             {
                 
                 LineJoin = LineJoin.Round
             
-            }, points);
+            })
+                graphics.DrawPolygon(outline, points);
         }
 
         public override GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e)

@@ -52,7 +52,8 @@ namespace Cyclops.GH.Components.Templates {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Input parameter R failed to collect data");
                 return;
             }
-            GenerateComponent(results[0].GetType().Name);
+            // The document takes no changes while it solves: the component swaps itself once the solution ends.
+            OnPingDocument().ScheduleSolution(1, doc => GenerateComponent(results[0].GetType().Name));
         }
         private void GenerateComponent(string typeName) {
             GH_Document doc = Instances.ActiveCanvas.Document;

@@ -32,7 +32,7 @@ namespace Cyclops.GH.Components.Templates {
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) {
             base.Render(canvas, graphics, channel);
 
-            if (channel != GH_CanvasChannel.Wires) return;
+            if (channel != GH_CanvasChannel.Objects) return;
             var capsule = GH_Capsule.CreateCapsule(_button, GH_Palette.White, 1, 9);
             var style = Owner.Locked ? GH_Skin.palette_locked_standard : GH_Skin.palette_black_standard;
             if (!_buttonDown) capsule.RenderEngine.RenderBackground(graphics, canvas.Viewport.Zoom, style);

@@ -122,7 +122,7 @@ namespace Cyclops.GH.Display
 
             guids.AddRange(doc.Objects.AddPoints(Positions, att));
             guids.AddRange(Texts.Select(text => doc.Objects.AddText(text, att)));
-            guids.Add(doc.Objects.AddMesh(JointMesh, att));
+            if (JointMesh != null) guids.Add(doc.Objects.AddMesh(JointMesh, att));
 
             doc.Groups.Add(guids);
         }

@@ -41,10 +41,8 @@ namespace Cyclops.Helpers
                     {
                         return null;
                     }
-                    using (var stream = new MemoryStream(image))
-                    {
-                        return new Bitmap(stream);
-                    }
+                    // The bitmap reads its stream for as long as it lives, so the stream stays open with it.
+                    return new Bitmap(new MemoryStream(image));
                 }
                 catch (Exception)
                 {
