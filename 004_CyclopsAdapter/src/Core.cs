@@ -79,7 +79,7 @@ namespace Cyclops.Native
                                               $"Current version: {SystemInfo.InstalledNvidiaDriverName}. " +
                                               $"Minimum required version: {SystemInfo.MinRequiredNvidiaDriverName}");
 
-        environmentHandle = GCHandle.Alloc(environment, GCHandleType.Pinned);
+        if (!environmentHandle.IsAllocated) environmentHandle = GCHandle.Alloc(environment, GCHandleType.Pinned);
         ExceptionHandler.Throw(CoreLoad(environmentHandle.AddrOfPinnedObject()));
 
         AppDomain.CurrentDomain.ProcessExit += CyclopsCore_Destructor;

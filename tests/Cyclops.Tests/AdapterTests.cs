@@ -7,6 +7,7 @@ using Cyclops.Objects.Enums;
 using Cyclops.Objects.Environment;
 using Cyclops.Objects.Geometry;
 using Cyclops.Objects.Material;
+using Cyclops.Objects.Result;
 using Cyclops.Objects.Sampling;
 using Cyclops.Serialization;
 using Xunit;
@@ -59,6 +60,22 @@ namespace Cyclops.Tests
             var location = new Location(10, 20, 1, "Country", "District", "Address");
             Assert.Equal(gradient, gradient.Serialize().Deserialize<Gradient>());
             Assert.Equal(location, location.Serialize().Deserialize<Location>());
+            var metal = Material.Metal("Steel", Color.Gray, 0.7, 0.2);
+            Assert.Equal(metal, metal.Serialize().Deserialize<Material>());
+            Assert.Equal(0.7, metal.Serialize().Deserialize<Material>().Specularity);
+            Assert.NotEqual(metal, Material.Plastic("Steel", Color.Gray, 0.7, 0.2));
+            Assert.False(metal.EpsilonEquals(Material.Metal("Steel", Color.Gray, 0.9, 0.2), 1e-6));
+        }
+
+        [Fact]
+        public void ObjectsBuiltAlikeAreEqualAndHashAlike()
+        {
+            foreach (var build in new Func<int, object>[] { Gradient.Random, Mesh.Random, Polyline.Random, GeometryGroup.Random, ShadingMask.Random, Sky.Random, SkySeries.Random, TimePattern.Random, SunlightObstructionResult.Random, Weather.Random })
+            {
+                object a = build(5), b = build(5);
+                Assert.Equal(a, b);
+                Assert.Equal(a.GetHashCode(), b.GetHashCode());
+            }
         }
 
         [Fact]

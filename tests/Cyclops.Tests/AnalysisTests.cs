@@ -107,6 +107,8 @@ namespace Cyclops.Tests
             var sky = new SkyInstance(weather, Dome.Value, Noon, 0.2f, LuminanceComponents.DirectAndDiffuse);
             Near(0.2 * (100 + 500 * sun.Z) / Math.PI, sky.GroundLuminance.TotalRadiance);
             Assert.Single(sky.LuminanceCells, c => c.DirectRadiance > 0);
+            var leapDay = new SkyInstance(weather, Dome.Value, new DateTime(2004, 2, 29, 12, 0, 0), 0.2f, LuminanceComponents.DirectAndDiffuse);
+            Assert.True(leapDay.EpsilonEquals(new SkyInstance(weather, Dome.Value, new DateTime(2001, 2, 28, 12, 0, 0), 0.2f, LuminanceComponents.DirectAndDiffuse), 1e-6));
 
             var series = Series(weather);
             Assert.Equal(24, series.Skies.Count);

@@ -129,7 +129,7 @@ namespace Cyclops.Tests
         {
             var schedule = Make("Time Pattern", "From Schedule", ("Months", 6), ("Days", new[] { 21, 22 }), ("Hours", 12));
             var span = Make("Time Pattern", "From Time Span", ("Start Time", new DateTime(2001, 6, 21, 0, 0, 0)), ("End Time", new DateTime(2001, 6, 22, 0, 0, 0)), ("Time Step", 2));
-            var dateTimes = Make("Time Pattern", "From Date Times", ("Date Times", new[] { Noon, new DateTime(2020, 1, 1, 6, 0, 0) }));
+            var dateTimes = Make("Time Pattern", "From Date Times", ("Date Times", new[] { Noon, new DateTime(2020, 1, 1, 6, 0, 0), new DateTime(2020, 2, 29, 6, 0, 0) }));
             var hoy = Make("Time Pattern", "From HOY", ("HOY", new[] { 0.5, 24 }), ("Time Span", 0.5));
             var merge = GhHost.Place("Time Pattern", "Merge Time Patterns");
             Wire(schedule, "Time Pattern", merge, "Time Patterns");

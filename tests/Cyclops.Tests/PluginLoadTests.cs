@@ -48,6 +48,8 @@ namespace Cyclops.Tests
             var handWritten = new[] { "Properties", "Cyclops Enum", "Filter Results", "Cyclops Object", "Filter Sunlight Obstruction Result", "Get Clean Mesh", "Get Property Value", "Interactive Gradient", "Scene", "Set Custom Data" };
             Assert.Equal(handWritten.OrderBy(x => x), proxies.Where(x => !x.Type.Name.StartsWith("MethodBasedComponent")).Select(x => x.Desc.Name).OrderBy(x => x));
             Assert.Equal(32, proxies.Select(x => x.Guid).Distinct().Count());
+            var paramGuids = typeof(CyclopsObject).Assembly.GetTypes().Select(x => x.GetCustomAttribute<ParamAttribute>(false)?.Guid).Where(x => x != null).ToList();
+            Assert.Equal(paramGuids.Count, paramGuids.Distinct().Count());
             Assert.NotNull(Instances.ComponentServer.GetCategoryIcon("Cyclops"));
         }
 

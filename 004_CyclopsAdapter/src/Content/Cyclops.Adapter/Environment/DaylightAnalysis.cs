@@ -99,7 +99,7 @@ namespace Cyclops.Instructions.Environment
                                               "during the time specified in a sky series.")]
         [MethodOutputInfo("Average", "Avg", "The average illuminance during the sky series.")]
         public static float[] DaylightMetrics(
-            [ParameterInfo("Shading Masks", "S", "The shading masks used to compute the daylight metrics.")] List<ShadingMask> shadingMasks,
+            [ParameterInfo("Shading Masks", "SM", "The shading masks used to compute the daylight metrics.")] List<ShadingMask> shadingMasks,
             [ParameterInfo("Sky Series", "S", "The sky series that specify the illuminance at each time step. " +
                                               "The time pattern in the sky series specifies the total amount of time in the analysis.")] SkySeries skySeries,
             [ParameterInfo("Min", "Min", "The minimum illuminance during the sky series.")] out float[] min,
@@ -152,6 +152,7 @@ namespace Cyclops.Instructions.Environment
             }
 
             double[] results = new double[shadingMasks.Count];
+            if (shadingMasks.Count == 0) return results;
 
             using (CoreEdit header = new CoreEdit())
             {
@@ -186,6 +187,7 @@ namespace Cyclops.Instructions.Environment
             }
 
             double[] results = new double[shadingMasks.Count];
+            if (shadingMasks.Count == 0) return results;
 
             using (CoreEdit header = new CoreEdit())
             {

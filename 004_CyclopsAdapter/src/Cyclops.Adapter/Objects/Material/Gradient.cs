@@ -387,7 +387,7 @@ namespace Cyclops.Objects.Material
             unchecked
             {
                 int hashCode = (int) _interpolation;
-                hashCode = (hashCode * 397) ^ (_parameterColorPair != null ? _parameterColorPair.GetHashCode() : 1);
+                hashCode = (hashCode * 397) ^ (_parameterColorPair != null ? _parameterColorPair.Aggregate(0, (h, p) => (h * 397) ^ p.Key.GetHashCode() ^ p.Value.GetHashCode()) : 1);
                 hashCode = (hashCode * 397) ^ (int) _colourSpace;
                 return hashCode;
             }

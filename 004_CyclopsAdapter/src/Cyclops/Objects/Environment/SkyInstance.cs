@@ -109,7 +109,7 @@ namespace Cyclops.Objects.Environment {
 
             var sunDirection = new Vector3f[1];
 
-            var datetimes = new[] { new DateTime(2001, dateTime.Month, dateTime.Day, dateTime.Hour, dateTime.Minute, dateTime.Second) };
+            var datetimes = new[] { new DateTime(2001, dateTime.Month, Math.Min(dateTime.Day, DateTime.DaysInMonth(2001, dateTime.Month)), dateTime.Hour, dateTime.Minute, dateTime.Second) };
 
             using (CoreEdit edit = new CoreEdit()) {
                 edit.SetLocation(weather.SunRig.Location);

@@ -17,7 +17,8 @@ public static class Serialization
         {
             if (_options != null) return _options;
 
-            _options = new JsonSerializerOptions
+            // Built in full before it is shared, as options lock once they are first used.
+            var options = new JsonSerializerOptions
             {
                 Converters = { new ColorJsonConverter() },
                 WriteIndented = true,
@@ -26,9 +27,9 @@ public static class Serialization
             };
 
             foreach (var type in Converters.Helpers.GetAssignableTypes<ICyclopsData>().Where(x => x.IsAbstract))
-                _options.Converters.Add((JsonConverter)Activator.CreateInstance(typeof(CyclopsClassConverter<>).MakeGenericType(type)));
+                options.Converters.Add((JsonConverter)Activator.CreateInstance(typeof(CyclopsClassConverter<>).MakeGenericType(type)));
 
-            return _options;
+            return _options = options;
         }
     }
 

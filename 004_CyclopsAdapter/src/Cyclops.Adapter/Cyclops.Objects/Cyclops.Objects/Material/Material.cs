@@ -61,6 +61,7 @@ namespace Cyclops.Objects.Material
         /// </summary>
         /// <param name="name">Name of the material.</param>
         /// <param name="gradient">Color or gradient at the material surface.</param>
+        /// <param name="specularity">Specularity is a material parameter which controls how much of the reflected light will be specular. 0 will only create diffuse reflection while 1 is only specular.</param>
         /// <param name="roughness">Roughness is a material parameter which affects both analysis and rendering. A rougher material will introduce diffuse reflections similar to unevenness on a real world material.</param>
         /// <param name="refraction">Index of Refraction(IOR) is a material parameter which controls the angle at which light travel through the material.</param>
         /// <param name="transparent">If the material should be transparent.</param>
@@ -70,7 +71,7 @@ namespace Cyclops.Objects.Material
         /// <param name="temperature">Temperature of the material in °C. This will affect the heat transfer of the material.</param>
         /// <param name="emissivity">Emissivity is defined as the ratio of the energy radiated from a material’s surface to that radiated from a perfect emitter.</param>
         [JsonConstructor]
-        public Material(string name, Gradient gradient, double roughness,
+        public Material(string name, Gradient gradient, double specularity, double roughness,
         double refraction, double emission, MaterialTypeEnum materialType,
         double farCutOffDistance, bool transparent, double temperature, double emissivity)
         {
@@ -78,6 +79,7 @@ namespace Cyclops.Objects.Material
             if (gradient == null)
                 gradient = new Gradient();
             Gradient = gradient;
+            Specularity = specularity;
             Roughness = roughness;
             Refraction = refraction;
             Transparent = transparent;
@@ -425,6 +427,8 @@ namespace Cyclops.Objects.Material
 
             return _name == other._name
                 && Equals(_gradient, other._gradient)
+                && EpsilonCompare.EpsilonEquals(_specularity, other._specularity, epsilon)
+                && MaterialType == other.MaterialType
                 && EpsilonCompare.EpsilonEquals(_refraction, other._refraction, epsilon)
                 && EpsilonCompare.EpsilonEquals(_roughness, other._roughness, epsilon)
                 && EpsilonCompare.EpsilonEquals(_emission, other._emission, epsilon)
@@ -439,7 +443,7 @@ namespace Cyclops.Objects.Material
             if (other == null) return false;
             if (ReferenceEquals(this, other)) return true;
 
-            return _name == other._name && Equals(_gradient, other._gradient) && _refraction.Equals(other._refraction) && _roughness.Equals(other._roughness) && _emission.Equals(other._emission) && Transparent == other.Transparent && FarCutOffDistance.Equals(other.FarCutOffDistance) && Temperature.Equals(other.Temperature) && Emissivity.Equals(other.Emissivity);
+            return _name == other._name && Equals(_gradient, other._gradient) && _specularity.Equals(other._specularity) && MaterialType == other.MaterialType && _refraction.Equals(other._refraction) && _roughness.Equals(other._roughness) && _emission.Equals(other._emission) && Transparent == other.Transparent && FarCutOffDistance.Equals(other.FarCutOffDistance) && Temperature.Equals(other.Temperature) && Emissivity.Equals(other.Emissivity);
         }
 
         public override bool Equals(object obj)
