@@ -61,8 +61,9 @@ namespace Cyclops.Tests
             Assert.Equal(gradient, gradient.Serialize().Deserialize<Gradient>());
             Assert.Equal(location, location.Serialize().Deserialize<Location>());
             var metal = Material.Metal("Steel", Color.Gray, 0.7, 0.2);
-            Assert.Equal(metal, metal.Serialize().Deserialize<Material>());
-            Assert.Equal(0.7, metal.Serialize().Deserialize<Material>().Specularity);
+            var readMetal = metal.Serialize().Deserialize<Material>();
+            Assert.Equal(metal, readMetal);
+            Assert.Equal(0.7, readMetal.Specularity);
             Assert.NotEqual(metal, Material.Plastic("Steel", Color.Gray, 0.7, 0.2));
             Assert.False(metal.EpsilonEquals(Material.Metal("Steel", Color.Gray, 0.9, 0.2), 1e-6));
         }
