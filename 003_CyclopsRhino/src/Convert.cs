@@ -193,7 +193,7 @@ namespace Cyclops.Rhino3d
     public static ICurve FromRhino(this RG.Curve curve)
     {
       if (curve == null) return null;
-      var t = curve.GetType();
+      var curveType = curve.GetType();
 
       if (curve.IsLinear() && curve.SpanCount < 2)
       {
@@ -210,13 +210,13 @@ namespace Cyclops.Rhino3d
         return FromRhino(circle);
       }
 
-      if (curve.IsArc() || typeof(RG.ArcCurve).IsAssignableFrom(t))
+      if (curve.IsArc() || typeof(RG.ArcCurve).IsAssignableFrom(curveType))
       {
         curve.TryGetArc(out RG.Arc arc);
         return FromRhino(arc);
       }
 
-      if (curve.IsPolyline() || typeof(RG.PolylineCurve).IsAssignableFrom(t))
+      if (curve.IsPolyline() || typeof(RG.PolylineCurve).IsAssignableFrom(curveType))
       {
         curve.TryGetPolyline(out RG.Polyline polyline);
         return FromRhino(polyline);
@@ -228,7 +228,7 @@ namespace Cyclops.Rhino3d
         return FromRhino(ellipse);
       }
 
-      throw new NotSupportedException("Conversion of " + t.Name + " to Cyclops is not supported: Cyclops has no NURBS or poly curve, only lines, circles, arcs, ellipses and polylines.");
+      throw new NotSupportedException("Conversion of " + curveType.Name + " to Cyclops is not supported: Cyclops has no NURBS or poly curve, only lines, circles, arcs, ellipses and polylines.");
     }
 
     public static BoundingBox FromRhino(this RG.BoundingBox boundingBox)
