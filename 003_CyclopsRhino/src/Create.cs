@@ -263,25 +263,25 @@ namespace Cyclops.Rhino3d
 
         public static Mesh RandomMesh(Random random)
         {
-            var r = new Mesh();
+            var mesh = new Mesh();
 
             switch (random.Next(4))
             {
                 case 0:
-                    r = Mesh.CreateFromBox(RandomBox(random), random.Next(1, 10), random.Next(1, 10), random.Next(1, 10));
+                    mesh = Mesh.CreateFromBox(RandomBox(random), random.Next(1, 10), random.Next(1, 10), random.Next(1, 10));
                     break;
                 case 1:
-                    r = Mesh.CreateFromCone(RandomCone(random), random.Next(1, 10), random.Next(1, 10));
+                    mesh = Mesh.CreateFromCone(RandomCone(random), random.Next(1, 10), random.Next(1, 10));
                     break;
                 case 2:
-                    r = Mesh.CreateFromCylinder(RandomCylinder(random), random.Next(1, 10), random.Next(1, 10));
+                    mesh = Mesh.CreateFromCylinder(RandomCylinder(random), random.Next(1, 10), random.Next(1, 10));
                     break;
                 case 3:
-                    r = Mesh.CreateFromTorus(RandomTorus(random), random.Next(1, 10), random.Next(1, 10));
+                    mesh = Mesh.CreateFromTorus(RandomTorus(random), random.Next(1, 10), random.Next(1, 10));
                     break;
             }
 
-            return r;
+            return mesh;
         }
 
         public static Mesh RandomMesh(int seed)
