@@ -283,7 +283,7 @@ namespace Cyclops.Instructions.Environment
                     core.RunAnalysis("SunlightObstructionAnalysis");
                 }
 
-                core.GetModelInformation(out int sunAnalysisPointCountInfo, out int objectGroupCount, out int sunDirectionCount);
+                core.GetModelInformation(out int materialCount, out int objectGroupCount, out int targetGeometryGroupCount);
 
                 int[] meshCount = new int[objectGroupCount];
                 int[] nameLength = new int[objectGroupCount];
