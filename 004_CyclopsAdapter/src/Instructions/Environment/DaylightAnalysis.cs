@@ -119,12 +119,12 @@ namespace Cyclops.Instructions.Environment
             min = new float[shadingMasks.Count];
             max = new float[shadingMasks.Count];
 
-            using (CoreEdit header = new CoreEdit())
+            using (CoreEdit core = new CoreEdit())
             {
-                header.SetShadingMasks(shadingMasks);
-                header.SetSkies(skySeries.Skies, skySeries.TimePattern.TimeSpan.TotalHours);
+                core.SetShadingMasks(shadingMasks);
+                core.SetSkies(skySeries.Skies, skySeries.TimePattern.TimeSpan.TotalHours);
 
-                header.RunAnalysis("DaylightMetricsAnalysis", metrics, min, max);
+                core.RunAnalysis("DaylightMetricsAnalysis", metrics, min, max);
 
                 return metrics;
             }
@@ -154,14 +154,14 @@ namespace Cyclops.Instructions.Environment
             double[] results = new double[shadingMasks.Count];
             if (shadingMasks.Count == 0) return results;
 
-            using (CoreEdit header = new CoreEdit())
+            using (CoreEdit core = new CoreEdit())
             {
-                header.SetHemisphere(shadingMasks[0].Hemisphere);
-                header.SetShadingMasks(shadingMasks);
-                header.SkyType = (SkyType)skyType;
-                header.GroundReflectance = groundReflectance;
+                core.SetHemisphere(shadingMasks[0].Hemisphere);
+                core.SetShadingMasks(shadingMasks);
+                core.SkyType = (SkyType)skyType;
+                core.GroundReflectance = groundReflectance;
 
-                header.RunAnalysis("DaylightFactorFixedLuminanceAnalysis", results);
+                core.RunAnalysis("DaylightFactorFixedLuminanceAnalysis", results);
 
                 return results;
             }
@@ -189,13 +189,13 @@ namespace Cyclops.Instructions.Environment
             double[] results = new double[shadingMasks.Count];
             if (shadingMasks.Count == 0) return results;
 
-            using (CoreEdit header = new CoreEdit())
+            using (CoreEdit core = new CoreEdit())
             {
-                header.SetHemisphere(shadingMasks[0].Hemisphere);
-                header.SetShadingMasks(shadingMasks);
-                header.SetSkies(new List<Sky> {skyInstance});
+                core.SetHemisphere(shadingMasks[0].Hemisphere);
+                core.SetShadingMasks(shadingMasks);
+                core.SetSkies(new List<Sky> {skyInstance});
 
-                header.RunAnalysis("DaylightFactorSkyInstanceAnalysis", results);
+                core.RunAnalysis("DaylightFactorSkyInstanceAnalysis", results);
 
                 return results;
             }
@@ -231,13 +231,13 @@ namespace Cyclops.Instructions.Environment
             double[] results = new double[shadingMasks.Count];
             continuousDaylightAutonomy = new double[shadingMasks.Count];
 
-            using (var header = new CoreEdit())
+            using (var core = new CoreEdit())
             {
-                header.IlluminanceLowerThreshold = (float)illuminanceThreshold;
-                header.SetShadingMasks(shadingMasks);
-                header.SetSkies(skySeries.Skies, skySeries.TimePattern.TimeSpan.TotalHours);
+                core.IlluminanceLowerThreshold = (float)illuminanceThreshold;
+                core.SetShadingMasks(shadingMasks);
+                core.SetSkies(skySeries.Skies, skySeries.TimePattern.TimeSpan.TotalHours);
 
-                header.RunAnalysis("DaylightAutonomyAnalysis", results, continuousDaylightAutonomy);
+                core.RunAnalysis("DaylightAutonomyAnalysis", results, continuousDaylightAutonomy);
 
                 return results;
             }
@@ -268,14 +268,14 @@ namespace Cyclops.Instructions.Environment
             udiLow = new double[shadingMasks.Count];
             udiHigh = new double[shadingMasks.Count];
 
-            using (var header = new CoreEdit())
+            using (var core = new CoreEdit())
             {
-                header.IlluminanceLowerThreshold = (float)illuminanceInterval.Min;
-                header.IlluminanceUpperThreshold = (float)illuminanceInterval.Max;
-                header.SetShadingMasks(shadingMasks);
-                header.SetSkies(skySeries.Skies, skySeries.TimePattern.TimeSpan.TotalHours);
+                core.IlluminanceLowerThreshold = (float)illuminanceInterval.Min;
+                core.IlluminanceUpperThreshold = (float)illuminanceInterval.Max;
+                core.SetShadingMasks(shadingMasks);
+                core.SetSkies(skySeries.Skies, skySeries.TimePattern.TimeSpan.TotalHours);
 
-                header.RunAnalysis("UsefulDaylightIlluminanceAnalysis", results, udiLow, udiHigh);
+                core.RunAnalysis("UsefulDaylightIlluminanceAnalysis", results, udiLow, udiHigh);
 
                 return results;
             }
@@ -294,11 +294,11 @@ namespace Cyclops.Instructions.Environment
         {
             double[] results = new double[shadingMasks.Count];
 
-            using (var header = new CoreEdit())
+            using (var core = new CoreEdit())
             {
-                header.SetShadingMasks(shadingMasks);
-                header.SetSkies(new List<Sky> {skyInstance});
-                header.RunAnalysis("PointInTimeIlluminanceAnalysis", results);
+                core.SetShadingMasks(shadingMasks);
+                core.SetSkies(new List<Sky> {skyInstance});
+                core.RunAnalysis("PointInTimeIlluminanceAnalysis", results);
 
                 return results;
             }

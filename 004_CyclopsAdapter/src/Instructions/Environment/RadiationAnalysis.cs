@@ -30,12 +30,12 @@ namespace Cyclops.Instructions.Environment
             double[] radiation = new double[shadingMasks.Count];
             averageIrradiance = new double[shadingMasks.Count];
 
-            using (CoreEdit header = new CoreEdit())
+            using (CoreEdit core = new CoreEdit())
             {
-                header.SetShadingMasks(shadingMasks);
-                header.SetSkies(new List<Sky> {skySeries.CumulativeSky}, skySeries.TimePattern.GetTotalDuration().TotalHours);
+                core.SetShadingMasks(shadingMasks);
+                core.SetSkies(new List<Sky> {skySeries.CumulativeSky}, skySeries.TimePattern.GetTotalDuration().TotalHours);
 
-                header.RunAnalysis("CumulativeRadiationAnalysis", radiation, averageIrradiance);
+                core.RunAnalysis("CumulativeRadiationAnalysis", radiation, averageIrradiance);
 
                 return radiation;
             }
@@ -54,12 +54,12 @@ namespace Cyclops.Instructions.Environment
         {
             double[] irradiance = new double[shadingMasks.Count];
 
-            using (CoreEdit header = new CoreEdit())
+            using (CoreEdit core = new CoreEdit())
             {
-                header.SetShadingMasks(shadingMasks);
-                header.SetSkies(new List<Sky> {skyInstance});
+                core.SetShadingMasks(shadingMasks);
+                core.SetSkies(new List<Sky> {skyInstance});
 
-                header.RunAnalysis("PointInTimeIrradianceAnalysis", irradiance);
+                core.RunAnalysis("PointInTimeIrradianceAnalysis", irradiance);
 
                 return irradiance;
             }

@@ -39,13 +39,13 @@ namespace Cyclops.Instructions.Manage
                 throw new ArgumentNullException(nameof(scene), "scene cannot be null.");
             }
 
-            using (var header = new CoreEdit())
+            using (var core = new CoreEdit())
             {
-                header.ActivateScene(scene);
+                core.ActivateScene(scene);
 
                 foreach (var sceneObject in sceneObjects)
                 {
-                    sceneObject.AddToScene(header);
+                    sceneObject.AddToScene(core);
                 }
             }
         }

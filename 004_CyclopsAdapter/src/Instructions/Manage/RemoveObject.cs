@@ -33,10 +33,10 @@ namespace Cyclops.Instructions.Manage
                 throw new ArgumentNullException(nameof(scene), "scene cannot be null.");
             }
 
-            using (var header = new CoreEdit())
+            using (var core = new CoreEdit())
             {
-                header.ActivateScene(scene);
-                removed = sceneObject.RemoveFromScene(header);
+                core.ActivateScene(scene);
+                removed = sceneObject.RemoveFromScene(core);
             }
         }
     }
