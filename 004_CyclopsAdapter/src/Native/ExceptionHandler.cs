@@ -18,10 +18,10 @@ namespace Cyclops.Native
     /// <summary>
     /// Gets the error message.
     /// </summary>
-    /// <param name="name">A buffer to hold the error message.</param>
+    /// <param name="message">A buffer to hold the error message.</param>
     /// <returns>Returns the error.</returns>
     [DllImport("Cyclops.Core.dll", CallingConvention = CallingConvention.Cdecl)]
-    private static extern int CoreGetErrorMessage(byte[] name);
+    private static extern int CoreGetErrorMessage(byte[] message);
 
     /// <summary>
     /// Throws a <see cref="CyclopsCoreException"/> if the cyclops core returns an error.
