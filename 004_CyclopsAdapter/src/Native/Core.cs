@@ -24,7 +24,7 @@ namespace Cyclops.Native
     /// </summary>
     /// <param name="environment">The environment containing the pointer to the analysis points.</param>
     /// <returns>Returns the error.</returns>
-    [DllImport(("Cyclops.Core.dll"), CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("Cyclops.Core.dll", CallingConvention = CallingConvention.Cdecl)]
     private static extern int CoreLoad(IntPtr environment);
 
     /// <summary>

@@ -438,7 +438,7 @@ namespace Cyclops.Native
     public void SetSunDirections(Vector3f[] sunDirections, double hourTimeSpan = 1)
     {
       TempGcHandles.Add(GCHandle.Alloc(sunDirections, GCHandleType.Pinned));
-      environment[0].sunVectors = (TempGcHandles.Last().AddrOfPinnedObject());
+      environment[0].sunVectors = TempGcHandles.Last().AddrOfPinnedObject();
       environment[0].sunVectorCount = (uint)sunDirections.Length;
 
       environment[0].timeSpan = (float)hourTimeSpan;
@@ -451,7 +451,7 @@ namespace Cyclops.Native
     public void SetWeatherMeasurements(WeatherMeasurement[] weatherMeasurements)
     {
       TempGcHandles.Add(GCHandle.Alloc(weatherMeasurements, GCHandleType.Pinned));
-      environment[0].weatherMeasurements = (TempGcHandles.Last().AddrOfPinnedObject());
+      environment[0].weatherMeasurements = TempGcHandles.Last().AddrOfPinnedObject();
       environment[0].weatherMeasurementCount = (uint)weatherMeasurements.Length;
     }
 
@@ -510,8 +510,8 @@ namespace Cyclops.Native
       TempGcHandles.Add(hemisphereCellsHandle);
       TempGcHandles.Add(hemisphereRingsHandle);
 
-      environment[0].hemisphereCells = (hemisphereCellsHandle.AddrOfPinnedObject());
-      environment[0].hemisphereRings = (hemisphereRingsHandle.AddrOfPinnedObject());
+      environment[0].hemisphereCells = hemisphereCellsHandle.AddrOfPinnedObject();
+      environment[0].hemisphereRings = hemisphereRingsHandle.AddrOfPinnedObject();
 
       environment[0].hemisphereCellCount = (uint)hemisphere.HemisphereCells.Length;
       environment[0].hemisphereRingCount = (uint)hemisphere.HemisphereRings.Length;
@@ -528,7 +528,7 @@ namespace Cyclops.Native
 
       TempGcHandles.Add(hemisphereRingsHandle);
 
-      environment[0].hemisphereRings = (hemisphereRingsHandle.AddrOfPinnedObject());
+      environment[0].hemisphereRings = hemisphereRingsHandle.AddrOfPinnedObject();
 
       environment[0].hemisphereRingCount = (uint)hemisphereRings.Length;
     }
@@ -551,9 +551,9 @@ namespace Cyclops.Native
       }
 
       TempGcHandles.Add(GCHandle.Alloc(luminanceCells, GCHandleType.Pinned));
-      environment[0].luminanceCells = (TempGcHandles.Last().AddrOfPinnedObject());
+      environment[0].luminanceCells = TempGcHandles.Last().AddrOfPinnedObject();
       TempGcHandles.Add(GCHandle.Alloc(groundLuminanceCells, GCHandleType.Pinned));
-      environment[0].groundLuminanceCells = (TempGcHandles.Last().AddrOfPinnedObject());
+      environment[0].groundLuminanceCells = TempGcHandles.Last().AddrOfPinnedObject();
       environment[0].luminanceCellCount = (uint)luminanceCellCount;
       environment[0].luminanceSkyCount = (uint)skies.Count;
 
@@ -579,9 +579,9 @@ namespace Cyclops.Native
         Array.Copy(shadingMasks[i].ShadingFactors, 0, shadingFactors, i * shadingFactorsCellCount, shadingFactorsCellCount);
       }
         TempGcHandles.Add(GCHandle.Alloc(shadingFactors, GCHandleType.Pinned));
-        environment[0].shadingFactors = (TempGcHandles.Last().AddrOfPinnedObject());
+        environment[0].shadingFactors = TempGcHandles.Last().AddrOfPinnedObject();
         TempGcHandles.Add(GCHandle.Alloc(groundShadingFactors, GCHandleType.Pinned));
-        environment[0].groundShadingFactors = (TempGcHandles.Last().AddrOfPinnedObject());
+        environment[0].groundShadingFactors = TempGcHandles.Last().AddrOfPinnedObject();
         environment[0].shadingFactorsCellCount = (uint)shadingFactorsCellCount;
         environment[0].shadingFactorsSkyCount = (uint)shadingMasks.Count;
     }
@@ -593,7 +593,7 @@ namespace Cyclops.Native
     public void SetSkyCoefficients(SkyCoefficients[] skyCoefficients)
     {
       TempGcHandles.Add(GCHandle.Alloc(skyCoefficients, GCHandleType.Pinned));
-      environment[0].skyCoefficients = (TempGcHandles.Last().AddrOfPinnedObject());
+      environment[0].skyCoefficients = TempGcHandles.Last().AddrOfPinnedObject();
       environment[0].skyCoefficientsCount = (uint)skyCoefficients.Length;
     }
 
@@ -604,7 +604,7 @@ namespace Cyclops.Native
     public void SetLuminousEfficacies(LuminousEfficacy[] luminousEfficacies)
     {
       TempGcHandles.Add(GCHandle.Alloc(luminousEfficacies, GCHandleType.Pinned));
-      environment[0].luminousEfficacies = (TempGcHandles.Last().AddrOfPinnedObject());
+      environment[0].luminousEfficacies = TempGcHandles.Last().AddrOfPinnedObject();
       environment[0].luminousEfficaciesCount = (uint)luminousEfficacies.Length;
     }
 
@@ -630,7 +630,7 @@ namespace Cyclops.Native
     public void SetPoints(Point3f[] points)
     {
       TempGcHandles.Add(GCHandle.Alloc(points, GCHandleType.Pinned));
-      environment[0].points = (TempGcHandles.Last().AddrOfPinnedObject());
+      environment[0].points = TempGcHandles.Last().AddrOfPinnedObject();
       environment[0].pointCount = (uint)points.Length;
     }
 
@@ -642,7 +642,7 @@ namespace Cyclops.Native
     public void SetVectors(Vector3f[] vectors)
     {
       TempGcHandles.Add(GCHandle.Alloc(vectors, GCHandleType.Pinned));
-      environment[0].vectors = (TempGcHandles.Last().AddrOfPinnedObject());
+      environment[0].vectors = TempGcHandles.Last().AddrOfPinnedObject();
       environment[0].vectorCount = (uint)vectors.Length;
     }
 
