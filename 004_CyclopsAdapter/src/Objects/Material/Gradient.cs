@@ -56,26 +56,26 @@ namespace Cyclops.Objects.Material
                 throw new ArgumentOutOfRangeException(nameof(parameters));
             }
 
-            var dict = new SortedDictionary<double, Color>();
+            var parameterColorPairs = new SortedDictionary<double, Color>();
 
             for (var i = 0; i < Math.Min(parameters.Count, colors.Count); i++)
             {
                 var newParam = parameters[i];
-                while (dict.ContainsKey(newParam))
+                while (parameterColorPairs.ContainsKey(newParam))
                 {
                     // Edge case for duplicate keys when deserialising (Where the gradient was called with a 0 param)
                     // Offset slightly
                     newParam += 0.0000001;
                 }
-                dict.Add(newParam, colors[i]);
+                parameterColorPairs.Add(newParam, colors[i]);
             }
 
-            if (interpolation == Interpolation.Logarithmic && dict.Keys.ElementAt(0) < 1)
+            if (interpolation == Interpolation.Logarithmic && parameterColorPairs.Keys.ElementAt(0) < 1)
             {
                 throw new ArgumentOutOfRangeException("Logarithmic gradients cannot contain parameters lower than 1.");
             }
 
-            ParameterColorPairs = dict;
+            ParameterColorPairs = parameterColorPairs;
             Interpolation = interpolation;
             ColourSpace = colourSpace;
         }
@@ -169,20 +169,20 @@ namespace Cyclops.Objects.Material
                 if (factor > paramA)
                 {
                     var paramB = _parameterColorPair.Keys.ElementAt(lastIndex + 1);
-                    double tsParam;
+                    double fraction;
 
                     switch (Interpolation)
                     {
                         case Interpolation.Linear:
-                            tsParam = (factor - paramA) / (paramB - paramA);
+                            fraction = (factor - paramA) / (paramB - paramA);
                             break;
                         case Interpolation.Cosine:
-                            tsParam = (factor - paramA) / (paramB - paramA);
-                            tsParam = (1 - Math.Cos(tsParam * Math.PI)) / 2;
+                            fraction = (factor - paramA) / (paramB - paramA);
+                            fraction = (1 - Math.Cos(fraction * Math.PI)) / 2;
                             break;
                         case Interpolation.Logarithmic:
                             var logParamA = Math.Log(paramA);
-                            tsParam = (Math.Log(factor) - logParamA) / (Math.Log(paramB) - logParamA);
+                            fraction = (Math.Log(factor) - logParamA) / (Math.Log(paramB) - logParamA);
                             break;
                         case Interpolation.Immediate:
                             return _parameterColorPair[paramA];
@@ -198,7 +198,7 @@ namespace Cyclops.Objects.Material
                     var colorA = _parameterColorPair[paramA];
                     var colorB = _parameterColorPair[paramB];
 
-                    return LerpColour(colorA, colorB, (float) tsParam, ColourSpace);
+                    return LerpColour(colorA, colorB, (float) fraction, ColourSpace);
                 }
             }
 
@@ -234,10 +234,10 @@ namespace Cyclops.Objects.Material
             float red = 0, green = 0, blue = 0;
             var sector = hue / 60;
             var sectorInteger = (int) sector;
-            var i = sector - sectorInteger;
+            var fraction = sector - sectorInteger;
             var p = value * (1 - saturation);
-            var q = value * (1 - saturation * i);
-            var t = value * (1 - saturation * (1 - i));
+            var q = value * (1 - saturation * fraction);
+            var t = value * (1 - saturation * (1 - fraction));
             switch (sectorInteger)
             {
                 case 0:
@@ -395,10 +395,10 @@ namespace Cyclops.Objects.Material
 
         public override string ToString()
         {
-            var p = Parameters;
+            var parameters = Parameters;
             return "Gradient" +
-                   $"(C:{p.Count}  " +
-                   $"{p.First()}-{p.Last()}  " +
+                   $"(C:{parameters.Count}  " +
+                   $"{parameters.First()}-{parameters.Last()}  " +
                    $"{Interpolation}  " +
                    $"{ColourSpace})";
         }
