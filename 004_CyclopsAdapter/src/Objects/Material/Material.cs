@@ -552,10 +552,10 @@ namespace Cyclops.Objects.Material
                 case ColourSpace.HSL:
                     foreach (Color gradientColor in Gradient.Colors)
                     {
-                        Gradient.ColourToHSV(gradientColor, out var hu, out var s, out var v);
-                        colors.Add(hu);
-                        colors.Add(s);
-                        colors.Add(v);
+                        Gradient.ColourToHSV(gradientColor, out var hue, out var saturation, out var value);
+                        colors.Add(hue);
+                        colors.Add(saturation);
+                        colors.Add(value);
                     }
                     break;
                 default:
@@ -577,29 +577,29 @@ namespace Cyclops.Objects.Material
             else
                 str += "  Color:Gradient";
 
-            string references;
+            string parameters;
             switch (MaterialType)
             {
                 case MaterialTypeEnum.Emissive:
-                    references = $"  Pow:{Emission}";
+                    parameters = $"  Pow:{Emission}";
                     break;
                 case MaterialTypeEnum.Glass:
-                    references = $"  Refrac:{Refraction}";
+                    parameters = $"  Refrac:{Refraction}";
                     break;
                 case MaterialTypeEnum.VolumetricGlass:
-                    references = $"  Refrac:{Refraction}";
+                    parameters = $"  Refrac:{Refraction}";
                     break;
                 case MaterialTypeEnum.Metal:
-                    references = $"  Spec:{Specularity}  Rough:{Roughness}";
+                    parameters = $"  Spec:{Specularity}  Rough:{Roughness}";
                     break;
                 case MaterialTypeEnum.Plastic:
-                    references = $"  Spec:{Specularity}  Rough:{Roughness}";
+                    parameters = $"  Spec:{Specularity}  Rough:{Roughness}";
                     break;
                 default:
-                    references = "";
+                    parameters = "";
                     break;
             }
-            return str + references + ")";
+            return str + parameters + ")";
         }
     }
 }
