@@ -58,9 +58,9 @@ namespace Cyclops.Objects.Primitive
 
         public bool EpsilonEquals(object other, double epsilon)
         {
-            if (other is Interval casted)
+            if (other is Interval interval)
             {
-                return EpsilonEquals(casted, epsilon);
+                return EpsilonEquals(interval, epsilon);
             }
             return false;
         }
@@ -73,9 +73,9 @@ namespace Cyclops.Objects.Primitive
 
         public override bool Equals(object obj)
         {
-            if (obj is Interval casted)
+            if (obj is Interval interval)
             {
-                return Equals(casted);
+                return Equals(interval);
             }
             return false;
         }
