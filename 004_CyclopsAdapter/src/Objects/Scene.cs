@@ -107,8 +107,8 @@ public class Scene : BaseScene
             throw new ArgumentNullException(nameof(sceneObjects), "sceneObjects cannot contain nulls.");
 
         // add scene objects if necessary
-        foreach (var addObj in sceneObjects)
-            addObj.AddToScene(core);
+        foreach (var sceneObject in sceneObjects)
+            sceneObject.AddToScene(core);
 
         // changes will be committed in the processes
     }
