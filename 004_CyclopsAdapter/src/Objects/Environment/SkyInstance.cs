@@ -102,7 +102,7 @@ namespace Cyclops.Objects.Environment {
             var skyCoefficients = new SkyCoefficients[1]; var luminousEfficacies = new LuminousEfficacy[1];
             var enhancedWeather = weather.LerpWeatherData(dateTime, out skyCoefficients[0], out luminousEfficacies[0]);
 
-            var luminanceCell = new LuminanceCell[Hemisphere.HemisphereCells.Length];
+            var luminanceCells = new LuminanceCell[Hemisphere.HemisphereCells.Length];
             var groundLuminanceCell = new LuminanceCell[1];
 
             //Create datetimePattern to run the sunrig.
@@ -127,11 +127,11 @@ namespace Cyclops.Objects.Environment {
                 edit.LuminanceComponents = luminanceComponents;
                 edit.CreateTraditionalOvercastSky = false;
                 edit.GroundReflectance = groundReflectance;
-                edit.RunAnalysis("SkyLuminanceAnalysis", luminanceCell, groundLuminanceCell);
+                edit.RunAnalysis("SkyLuminanceAnalysis", luminanceCells, groundLuminanceCell);
             }
 
             GroundLuminance = groundLuminanceCell[0];
-            LuminanceCells = luminanceCell;
+            LuminanceCells = luminanceCells;
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace Cyclops.Objects.Environment {
             var weather = new[] { new WeatherMeasurement() { DiffuseHorizontalRadiation = (float)diffuse, DirectNormalRadiation = (float)direct } };
 
             //Create temp arrays for luminance.
-            var luminanceCell = new LuminanceCell[Hemisphere.HemisphereCells.Length];
+            var luminanceCells = new LuminanceCell[Hemisphere.HemisphereCells.Length];
             var groundLuminanceCell = new LuminanceCell[1];
 
             var sunDirection = new[] { sunRig.SunDirectionsAboveCutOff[0] };
@@ -193,11 +193,11 @@ namespace Cyclops.Objects.Environment {
                 edit.LuminanceComponents = luminanceComponents;
                 edit.CreateTraditionalOvercastSky = false;
                 edit.GroundReflectance = groundReflectance;
-                edit.RunAnalysis("SkyLuminanceAnalysis", luminanceCell, groundLuminanceCell);
+                edit.RunAnalysis("SkyLuminanceAnalysis", luminanceCells, groundLuminanceCell);
             }
 
             GroundLuminance = groundLuminanceCell[0];
-            LuminanceCells = luminanceCell;
+            LuminanceCells = luminanceCells;
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace Cyclops.Objects.Environment {
 
 
             //Create temp arrays for luminance.
-            var luminanceCell = new LuminanceCell[Hemisphere.HemisphereCells.Length];
+            var luminanceCells = new LuminanceCell[Hemisphere.HemisphereCells.Length];
             var groundLuminanceCell = new LuminanceCell[1];
 
             //Create a sunDirection and TimePattern.
@@ -260,11 +260,11 @@ namespace Cyclops.Objects.Environment {
                 edit.CreateTraditionalOvercastSky = (skyType == SkyType.S16_CIETraditionalOvercastSky);
                 edit.LuminanceComponents = luminanceComponents;
                 edit.GroundReflectance = groundReflectance;
-                edit.RunAnalysis("SkyLuminanceAnalysis", luminanceCell, groundLuminanceCell);
+                edit.RunAnalysis("SkyLuminanceAnalysis", luminanceCells, groundLuminanceCell);
             }
 
             GroundLuminance = groundLuminanceCell[0];
-            LuminanceCells = luminanceCell;
+            LuminanceCells = luminanceCells;
         }
         #endregion
 
