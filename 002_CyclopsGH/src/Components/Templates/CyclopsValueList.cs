@@ -96,9 +96,9 @@ namespace Cyclops.GH.Components.Templates
             string selectedItem = null;
             reader.TryGetString("CyclopsValueList", ref selectedItem);
 
-            if (selectedItem != null && ListItems.TryGetValue(selectedItem, out var tempItem))
+            if (selectedItem != null && ListItems.TryGetValue(selectedItem, out var item))
             {
-                SelectedItem = tempItem;
+                SelectedItem = item;
             }        
             else if (ListItems.Any())
             {
@@ -166,15 +166,15 @@ namespace Cyclops.GH.Components.Templates
                 if (_iconGreyscale != null)
                     return _iconGreyscale;
                 
-                var highLight = new Bitmap(Icon);
-                var memoryBitmap = new GH_MemoryBitmap(highLight);
+                var greyscale = new Bitmap(Icon);
+                var memoryBitmap = new GH_MemoryBitmap(greyscale);
                 
                 memoryBitmap.Filter_GreyScale();
                 memoryBitmap.Filter_Dullify();
                 memoryBitmap.Filter_Blur(3, 1);
                 memoryBitmap.Release(true);
                 
-                _iconGreyscale = highLight;
+                _iconGreyscale = greyscale;
 
                 return _iconGreyscale;
             }
@@ -189,8 +189,7 @@ namespace Cyclops.GH.Components.Templates
             ItemBounds = Bounds;
             
             var space = Bounds;
-            var testSize = new RectangleF((float) space.X, (float) space.Y, (float) 0, (float) space.Height);
-            NameBounds = testSize;
+            NameBounds = new RectangleF(space.X, space.Y, 0, space.Height);
             
             if (Owner.NickName == null)
             {
@@ -200,21 +199,17 @@ namespace Cyclops.GH.Components.Templates
             var nameWidth = GH_FontServer.StringWidth(Owner.NickName, GH_FontServer.Standard) + 5;
             
             space = Bounds;
-            var adjustedPivot = new RectangleF((float) ((double) (float) space.X - (double) nameWidth), (float) space.Y, (float) nameWidth, (float) space.Height);
-            
-            NameBounds = adjustedPivot;
-            Bounds = RectangleF.Union((RectangleF) NameBounds, (RectangleF) ItemBounds);
+            NameBounds = new RectangleF(space.X - nameWidth, space.Y, nameWidth, space.Height);
+            Bounds = RectangleF.Union(NameBounds, ItemBounds);
             
             ItemBounds = Bounds;
             
             space = Bounds;
-            double dx = space.X;
-            space = Bounds;
-            double dy = space.Y;
-            space = Bounds;
+            double x = space.X;
+            double y = space.Y;
             double height = space.Height;
             
-            IconBounds = new RectangleF((float) dx - 16f, (float) (dy + (height - 16.0) / 2.0), (float) 16, (float) 16);
+            IconBounds = new RectangleF((float) x - 16f, (float) (y + (height - 16.0) / 2.0), 16, 16);
             
             Bounds = RectangleF.Union(IconBounds, ItemBounds);
             
@@ -226,13 +221,7 @@ namespace Cyclops.GH.Components.Templates
             var width = ItemMaximumWidth() + 22;
             Pivot = GH_Convert.ToPoint(Pivot);
             
-            var space = Pivot;
-            var dx = space.X;
-            space = Pivot;
-            var dy = space.Y;
-            var height = (float) width;
-            
-            Bounds = new RectangleF(dx, dy, height, (float) 22);
+            Bounds = new RectangleF(Pivot.X, Pivot.Y, width, 22);
             
             var item = Owner.SelectedItem;
             
@@ -268,12 +257,10 @@ namespace Cyclops.GH.Components.Templates
 
         private int ItemMaximumWidth()
         {
-            var item = from listItems in Owner.ListItems.Values
-                select GH_FontServer.StringWidth(listItems.Name, GH_FontServer.Standard);
+            var widths = from listItem in Owner.ListItems.Values
+                select GH_FontServer.StringWidth(listItem.Name, GH_FontServer.Standard);
             
-            int width = item.Prepend(20).Max() + 10;
-            
-            return width;
+            return widths.Prepend(20).Max() + 10;
         }
         
         private bool _isDropdownOpen;
@@ -282,7 +269,7 @@ namespace Cyclops.GH.Components.Templates
             int x = Convert.ToInt32(bounds.X + 0.5f * bounds.Width);
             int y = Convert.ToInt32(bounds.Y + 0.5f * bounds.Height);
             
-            PointF[] pointFs = new PointF[]
+            PointF[] arrow = new PointF[]
             {
                 new PointF(x, y + 6),
                 new PointF(x + 6, y - 6),
@@ -292,7 +279,7 @@ namespace Cyclops.GH.Components.Templates
             if (_isDropdownOpen)
                 color = Color.FromArgb(66, 148, 212);
 
-            RenderShape(graphics, pointFs, color);
+            RenderShape(graphics, arrow, color);
         }
 
         private void RenderShape(Graphics graphics, PointF[] points, Color color)
@@ -333,14 +320,14 @@ namespace Cyclops.GH.Components.Templates
                 
                 Color endColor = Color.FromArgb(0, Color.White);
                 
-                LinearGradientBrush linearGradientBrush1 = new LinearGradientBrush(boundingBox, startColor, endColor, LinearGradientMode.Vertical)
+                LinearGradientBrush highlightBrush = new LinearGradientBrush(boundingBox, startColor, endColor, LinearGradientMode.Vertical)
                 {
                     
                     WrapMode = WrapMode.TileFlipXY
                     
                 };
                 
-                Pen pen = new Pen(linearGradientBrush1, 3f)
+                Pen pen = new Pen(highlightBrush, 3f)
                 {
                     
                     LineJoin = LineJoin.Round,
@@ -351,7 +338,7 @@ namespace Cyclops.GH.Components.Templates
                 
                 graphics.DrawPolygon(pen, points);
                 
-                linearGradientBrush1.Dispose();
+                highlightBrush.Dispose();
                 
                 pen.Dispose();
             }
