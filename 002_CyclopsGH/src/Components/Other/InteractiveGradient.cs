@@ -113,7 +113,7 @@ namespace Cyclops.GH.Components.Other
         protected override void Layout()
         {
             this.Pivot = GH_Convert.ToPoint(this.Pivot);
-            this.Bounds = new System.Drawing.RectangleF((float)this.Pivot.X, (float)this.Pivot.Y, (float)this.Bounds.Width, 32f);
+            this.Bounds = new System.Drawing.RectangleF(this.Pivot.X, this.Pivot.Y, this.Bounds.Width, 32f);
 
             var r = this.Bounds;
             r.Inflate(-2f, -2f);
@@ -129,18 +129,18 @@ namespace Cyclops.GH.Components.Other
             base.Owner.Params.Output[0].Attributes.Bounds = ro;
             base.Owner.Params.Output[0].Attributes.Pivot = ro.Location;
 
-            var gl = base.Owner.Params.Input[0].Attributes.Bounds.Right + 8f;
-            var gr = this.Bounds.Right - 8f;
-            var gt = this.Bounds.Top + 3f;
-            var gb = this.Bounds.Bottom - 3f;
+            var left = base.Owner.Params.Input[0].Attributes.Bounds.Right + 8f;
+            var right = this.Bounds.Right - 8f;
+            var top = this.Bounds.Top + 3f;
+            var bottom = this.Bounds.Bottom - 3f;
 
-            if (gr <= gl + 1.0)
+            if (right <= left + 1.0)
             {
                 m_gradientBox = System.Drawing.RectangleF.Empty;
             }
             else
             {
-                m_gradientBox = System.Drawing.RectangleF.FromLTRB(gl, gt, gr, gb);
+                m_gradientBox = System.Drawing.RectangleF.FromLTRB(left, top, right, bottom);
                 m_gradientBox = GH_Convert.ToRectangle(m_gradientBox);
             }
         }
@@ -207,8 +207,8 @@ namespace Cyclops.GH.Components.Other
                         graphics.DrawRectangle(System.Drawing.Pens.Black, r);
                         base.Owner.GHGradient.Render_Grips(graphics, r);
 
-                        var palette1 = GH_CapsuleRenderEngine.GetImpliedStyle(style, this.Selected, base.Owner.Locked, base.Owner.Hidden);
-                        GH_ComponentAttributes.RenderComponentParameters(canvas, graphics, base.Owner, palette1);
+                        var impliedStyle = GH_CapsuleRenderEngine.GetImpliedStyle(style, this.Selected, base.Owner.Locked, base.Owner.Hidden);
+                        GH_ComponentAttributes.RenderComponentParameters(canvas, graphics, base.Owner, impliedStyle);
                     }
                     break;
             }
@@ -357,11 +357,11 @@ namespace Cyclops.GH.Components.Other
             var item = (GH_GradientMenuItem)sender;
             if (item.DeleteRequested)
             {
-                var RESULT = MessageBox.Show(
+                var answer = MessageBox.Show(
                     "Are you sure you want to delete the Gradient Preset?", "Delete Preset",
                     MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button3);
 
-                if (RESULT != DialogResult.Yes)
+                if (answer != DialogResult.Yes)
                     return;
 
                 var gradients = GH_GradientControl.GradientPresets;
