@@ -37,11 +37,11 @@ namespace Cyclops.GH.Components.Other
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            var text = "";
-            if (!da.GetData(0, ref text))
+            var name = "";
+            if (!da.GetData(0, ref name))
                 return;
 
-            var scene = new Cyclops.Objects.Scene(text);
+            var scene = new Cyclops.Objects.Scene(name);
             da.SetData(0, scene);
             _outputScenes.Add(scene);
         }

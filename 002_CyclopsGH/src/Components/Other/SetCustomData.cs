@@ -32,22 +32,22 @@ namespace Cyclops.GH.Components.Other {
             pManager.AddParameter(new CyclopsParam<CyclopsObject>());
         }
         protected override void SolveInstance(IGH_DataAccess da) {
-            CyclopsObject obj = null;
-            if (!da.GetData(0, ref obj)) return;
+            CyclopsObject input = null;
+            if (!da.GetData(0, ref input)) return;
 
             string name = "";
             var value = new List<object>();
             if (!da.GetData(1, ref name) || !da.GetDataList(3, value)) {
-                da.SetData(0, obj);
+                da.SetData(0, input);
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Missing custom data name or value. Original input object is passed through.");
                 return;
             }
             string desc = "";
             da.GetData(2, ref desc);
 
-            CyclopsObject o = obj.ShallowCopy();
-            o.SetCustomData(name, value, desc);
-            da.SetData(0, o);
+            CyclopsObject copy = input.ShallowCopy();
+            copy.SetCustomData(name, value, desc);
+            da.SetData(0, copy);
         }
     }
 }
