@@ -18,10 +18,10 @@ namespace Cyclops.GH.Components.Templates {
                           $"more Name lists to filter the analysis result parameter or update existing Name list inputs. The added/updated Name list component will contain the available Names to filter the results.";
         }
         public override void CreateAttributes() {
-            var temp = new ComponentButtonAttributes(this);
-            temp.MouseDownHandler += Button_DoClick;
-            temp.ButtonText = "Add";
-            m_attributes = temp;
+            var buttonAttributes = new ComponentButtonAttributes(this);
+            buttonAttributes.MouseDownHandler += Button_DoClick;
+            buttonAttributes.ButtonText = "Add";
+            m_attributes = buttonAttributes;
         }
         protected override void BeforeSolveInstance() {
             ((ComponentButtonAttributes)Attributes).ButtonText = Params.Input[1].Sources.Any(x => x is GeneratedPropertyNames) ? "Update" : "Add";
@@ -33,20 +33,20 @@ namespace Cyclops.GH.Components.Templates {
 
             if (sources.Any()) {
                 foreach (var source in sources) {
-                    var p = new GeneratedPropertyNames(properties) {
+                    var replacement = new GeneratedPropertyNames(properties) {
                         Name = dropdownName,
                         NickName = dropdownName,
                         Description = _descriptions[dropdownName],
                     };
                     if (source.SelectedItem is not null)
-                        p.SelectItem(source.SelectedItem.Name);
+                        replacement.SelectItem(source.SelectedItem.Name);
                     foreach (var recipient in source.Recipients) {
-                        recipient.AddSource(p);
+                        recipient.AddSource(replacement);
                     }
-                    p.Attributes.Pivot = source.Attributes.Pivot;
+                    replacement.Attributes.Pivot = source.Attributes.Pivot;
                     Instances.ActiveCanvas.Document.RemoveObject(source.Attributes, false);
-                    doc.AddObject(p, false);
-                    p.ExpireSolution(true);
+                    doc.AddObject(replacement, false);
+                    replacement.ExpireSolution(true);
                 }
                 return;
             }

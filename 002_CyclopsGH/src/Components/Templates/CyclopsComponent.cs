@@ -80,13 +80,13 @@ namespace Cyclops.GH.Components.Templates
 
         private void Menu_DoClick_Documentation(object sender, EventArgs e)
         {
-            var url = new System.Diagnostics.ProcessStartInfo()
+            var startInfo = new System.Diagnostics.ProcessStartInfo()
             {
                 FileName = $"{ResourceHelpers.GetDocumentationURL()}{Resources.GrasshopperComponentURL}{URLName}/",
                 UseShellExecute = true
             };
 
-            System.Diagnostics.Process.Start(url);
+            System.Diagnostics.Process.Start(startInfo);
         }
 
         private void Menu_DoClick_GenerateEnumInput(object sender, EventArgs e)

@@ -23,21 +23,21 @@ namespace Cyclops.GH.Components.Templates {
                     return new ListValue { Name = x.attribute.Name, Description = x.attribute.Description, Value = x.prop.Name, ValueType = CSharpName(x.prop.PropertyType) };
                 })
                 .ToList();
-            if (objectIn is CyclopsObject o) {
-                propertyListItems.AddRange(o.GetCustomDataKeys().Select(name => new ListValue {
+            if (objectIn is CyclopsObject cyclopsObject) {
+                propertyListItems.AddRange(cyclopsObject.GetCustomDataKeys().Select(name => new ListValue {
                     Name = name,
                     Value = name,
-                    ValueType = CSharpName(o.GetCustomData(name, out string desc).GetType()),
+                    ValueType = CSharpName(cyclopsObject.GetCustomData(name, out string desc).GetType()),
                     Description = desc
                 }));
             }
             Initiate();
             SetValueList(propertyListItems);
         }
-        public GeneratedPropertyNames(List<string> iDs) {
-            var preprocessedCls = iDs.Select(x => new ListValue {Name = x, Value = x});
+        public GeneratedPropertyNames(List<string> ids) {
+            var listItems = ids.Select(x => new ListValue {Name = x, Value = x});
             Initiate();
-            SetValueList(preprocessedCls);
+            SetValueList(listItems);
         }
         public GeneratedPropertyNames() {
             Initiate();
@@ -45,10 +45,10 @@ namespace Cyclops.GH.Components.Templates {
         public override GH_Exposure Exposure => GH_Exposure.hidden;
         public override Guid ComponentGuid => new Guid(@"CD79DB54-21A6-42A4-BAF7-45F6663FE1BF");
         public static string CSharpName(Type type) {
-            string nm = type.Name;
-            if (!type.IsGenericType) return nm;
+            string name = type.Name;
+            if (!type.IsGenericType) return name;
             var sb = new StringBuilder();
-            sb.Append(nm.Substring(0, nm.IndexOf('`')));
+            sb.Append(name.Substring(0, name.IndexOf('`')));
             sb.Append('<');
             sb.Append(string.Join(", ", type.GetGenericArguments()
                 .Select(CSharpName)));
@@ -70,10 +70,10 @@ namespace Cyclops.GH.Components.Templates {
             return base.Write(writer);
         }
         public override bool Read(GH_IReader reader) {
-            string prop = null;
-            reader.TryGetString("GeneratedPropertyComponent", ref prop);
-            if (!string.IsNullOrWhiteSpace(prop)) {
-                SetValueList(Serialization.Serialization.Deserialize<List<ListValue>>(prop));
+            string json = null;
+            reader.TryGetString("GeneratedPropertyComponent", ref json);
+            if (!string.IsNullOrWhiteSpace(json)) {
+                SetValueList(Serialization.Serialization.Deserialize<List<ListValue>>(json));
             }
             return base.Read(reader);
         }
