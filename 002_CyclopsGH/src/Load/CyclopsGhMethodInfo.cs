@@ -67,10 +67,10 @@ namespace Cyclops.GH.Load
             MethodBase = methodBase;
             Obsolete = methodBase.GetCustomAttribute<ObsoleteAttribute>(false) != null;
 
-            if (infoAttribute is MethodInfoAttribute mia)
+            if (infoAttribute is MethodInfoAttribute methodInfoAttribute)
             {
-                Guid = mia.Guid;
-                IsRunProtected = mia.IsRunProtected;
+                Guid = methodInfoAttribute.Guid;
+                IsRunProtected = methodInfoAttribute.IsRunProtected;
             }
 
             Type cyclopsType = methodBase.DeclaringType;

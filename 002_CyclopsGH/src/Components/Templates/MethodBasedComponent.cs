@@ -82,9 +82,9 @@ namespace Cyclops.GH.Components.Templates
                 pManager.AddBooleanParameter("Run", "R", "Run this component.", GH_ParamAccess.item, true);
             }
 
-            foreach (var e in _method.Parameters.Where(x => x is CyclopsGhInputParam || x is CyclopsGhInputOutputParam))
+            foreach (var param in _method.Parameters.Where(x => x is CyclopsGhInputParam || x is CyclopsGhInputOutputParam))
             {
-                pManager.AddParameter(e.GetGhParam());
+                pManager.AddParameter(param.GetGhParam());
             }
         }
 
@@ -96,9 +96,9 @@ namespace Cyclops.GH.Components.Templates
                 pManager.AddParameter(_method.ReturnParameter.GetGhParam());
             }
 
-            foreach (var e in _method.Parameters.Where(x => x is CyclopsGhOutputParam || x is CyclopsGhInputOutputParam))
+            foreach (var param in _method.Parameters.Where(x => x is CyclopsGhOutputParam || x is CyclopsGhInputOutputParam))
             {
-                pManager.AddParameter(e.GetGhParam());
+                pManager.AddParameter(param.GetGhParam());
             }
         }
 
@@ -290,24 +290,24 @@ namespace Cyclops.GH.Components.Templates
         public override bool Read(GH_IReader reader)
         {
             if (_method != null) { return base.Read(reader); }
-            string methodName = null;
-            if (!reader.TryGetString("methodId", ref methodName))
+            string methodKey = null;
+            if (!reader.TryGetString("methodId", ref methodKey))
             {
-                reader.TryGetString("method", ref methodName);
+                reader.TryGetString("method", ref methodKey);
             }
 
-            if (methodName != null)
+            if (methodKey != null)
             {
                 // Grab the method name from the native GH archive
-                if (CyclopsGhComponents.Components[typeof(T)].Methods.ContainsKey(methodName))
+                if (CyclopsGhComponents.Components[typeof(T)].Methods.ContainsKey(methodKey))
                 {
-                    TransformComponent(CyclopsGhComponents.Components[typeof(T)].Methods[methodName]);
+                    TransformComponent(CyclopsGhComponents.Components[typeof(T)].Methods[methodKey]);
                     return base.Read(reader);
                 }
 
-                if (CyclopsGhComponents.Components[typeof(T)].ObsoleteMethods.ContainsKey(methodName))
+                if (CyclopsGhComponents.Components[typeof(T)].ObsoleteMethods.ContainsKey(methodKey))
                 {
-                    TransformComponent(CyclopsGhComponents.Components[typeof(T)].ObsoleteMethods[methodName]);
+                    TransformComponent(CyclopsGhComponents.Components[typeof(T)].ObsoleteMethods[methodKey]);
                     return base.Read(reader);
                 }
             }
