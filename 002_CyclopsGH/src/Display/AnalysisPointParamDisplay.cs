@@ -10,10 +10,10 @@ namespace Cyclops.GH.Display
         {
             foreach (var goo in analysisPoints)
             {
-                if (goo.DisplayObject is AnalysisPointDisplay anPtDisplay)
+                if (goo.DisplayObject is AnalysisPointDisplay pointDisplay)
                 {
-                    Positions.AddRange(anPtDisplay.Positions);
-                    Directions.AddRange(anPtDisplay.Directions);
+                    Positions.AddRange(pointDisplay.Positions);
+                    Directions.AddRange(pointDisplay.Directions);
                 }
             }
         }

@@ -2,7 +2,6 @@ using System.Linq;
 using Cyclops.Objects.Geometry;
 using Rhino.Geometry;
 using Mesh = Rhino.Geometry.Mesh;
-using SceneObject = Cyclops.Objects.SceneObject;
 
 namespace Cyclops.GH.Display
 {
@@ -11,7 +10,7 @@ namespace Cyclops.GH.Display
         public GeometryGroupDisplay(GeometryGroup geometryGroup)
             : base()
         {
-            if (!((SceneObject) geometryGroup).IsValid(out _))
+            if (!geometryGroup.IsValid(out _))
             {
                 return;
             }

@@ -12,10 +12,10 @@ namespace Cyclops.GH.Display
 {
     public static class SunRigAnalysisDisplay
     {
-        public static SunRigDisplay CreateSunRigDisplay(List<IGH_Param> param)
+        public static SunRigDisplay CreateSunRigDisplay(List<IGH_Param> parameters)
         {
-            var sunRigParam = param.First(x => x is CyclopsPersistentParam<SunRig>);
-            var samplePointParam = param.First(x => x is CyclopsPersistentParam<AnalysisPoint>);
+            var sunRigParam = parameters.First(x => x is CyclopsPersistentParam<SunRig>);
+            var samplePointParam = parameters.First(x => x is CyclopsPersistentParam<AnalysisPoint>);
 
             if (samplePointParam.VolatileDataCount == 0 || sunRigParam.VolatileDataCount == 0 || sunRigParam.VolatileData.AllData(false).First() == null)
             {
@@ -24,7 +24,7 @@ namespace Cyclops.GH.Display
 
             var goo = sunRigParam.VolatileData.AllData(false).First() as GH.Goos.CyclopsGhGoo<SunRig>;
             var positions = samplePointParam.VolatileData.AllData(true).Select(x => 
-                (Point3d)Convert.IToRhino((ICyclopsData)((GH.Goos.CyclopsGhGoo<AnalysisPoint>)x).Value.Position)).ToList();
+                (Point3d)Convert.IToRhino(((GH.Goos.CyclopsGhGoo<AnalysisPoint>)x).Value.Position)).ToList();
 
             var boundingBox = new BoundingBox(positions);
             var scale = boundingBox.Diagonal.Length;
