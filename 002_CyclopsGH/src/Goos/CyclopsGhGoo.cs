@@ -24,9 +24,9 @@ public sealed class CyclopsGhGoo<T> : GH_Goo<T>, IGH_PreviewData, IGH_BakeAwareD
         Value = default;
     }
 
-    public CyclopsGhGoo(T cObject)
+    public CyclopsGhGoo(T value)
     {
-        Value = cObject;
+        Value = value;
     }
 
     public DisplayBase DisplayObject
@@ -36,8 +36,8 @@ public sealed class CyclopsGhGoo<T> : GH_Goo<T>, IGH_PreviewData, IGH_BakeAwareD
             if (_displayObject == null || !_displayObject.IsValid())
                 if (Value != null)
                 {
-                    var obj = Value as IPreview;
-                    if (obj != null) _displayObject = obj.ToRhinoDisplay();
+                    var preview = Value as IPreview;
+                    if (preview != null) _displayObject = preview.ToRhinoDisplay();
                 }
 
             return _displayObject;

@@ -63,11 +63,11 @@ public class CyclopsParam<T> : GH_Param<CyclopsGhGoo<T>>, IGH_PreviewObject, IGH
             return;
         }
 
-        var gH_PreviewWireArgs = Attributes.GetTopLevel.Selected
+        var previewArgs = Attributes.GetTopLevel.Selected
             ? new GH_PreviewWireArgs(args.Viewport, args.Display, args.WireColour_Selected,
                 args.DefaultCurveThickness)
             : new GH_PreviewWireArgs(args.Viewport, args.Display, args.WireColour, args.DefaultCurveThickness);
-        DisplayObject.Display(gH_PreviewWireArgs);
+        DisplayObject.Display(previewArgs);
     }
 
     public void DrawViewportMeshes(IGH_PreviewArgs args)
@@ -78,10 +78,10 @@ public class CyclopsParam<T> : GH_Param<CyclopsGhGoo<T>>, IGH_PreviewObject, IGH
             return;
         }
 
-        var gH_PreviewMeshArgs = Attributes.GetTopLevel.Selected
+        var previewArgs = Attributes.GetTopLevel.Selected
             ? new GH_PreviewMeshArgs(args.Viewport, args.Display, args.ShadeMaterial_Selected, args.MeshingParameters)
             : new GH_PreviewMeshArgs(args.Viewport, args.Display, args.ShadeMaterial, args.MeshingParameters);
-        DisplayObject.Display(gH_PreviewMeshArgs);
+        DisplayObject.Display(previewArgs);
     }
 
     public bool Hidden { get; set; }
@@ -103,9 +103,9 @@ public class CyclopsParam<T> : GH_Param<CyclopsGhGoo<T>>, IGH_PreviewObject, IGH
 
     public void BakeGeometry(RhinoDoc doc, ObjectAttributes att, List<Guid> objIds)
     {
-        var gH_BakeUtility = new GH_BakeUtility(OnPingDocument());
-        gH_BakeUtility.BakeObjects(m_data, att, doc);
-        objIds.AddRange(gH_BakeUtility.BakedIds);
+        var bakeUtility = new GH_BakeUtility(OnPingDocument());
+        bakeUtility.BakeObjects(m_data, att, doc);
+        objIds.AddRange(bakeUtility.BakedIds);
     }
 
     #endregion

@@ -45,15 +45,15 @@ public class CyclopsPersistentParam<T> : GH_PersistentParam<CyclopsGhGoo<T>>, IG
         }
         else if (defaultValue is T)
         {
-            var readValue = (T)defaultValue;
-            _defaultValue = readValue;
-            SetPersistentData(new CyclopsGhGoo<T>(readValue));
+            var value = (T)defaultValue;
+            _defaultValue = value;
+            SetPersistentData(new CyclopsGhGoo<T>(value));
         }
         else if (defaultValue is IEnumerable<T> enumerable)
         {
-            var readValue = defaultValue as T[] ?? enumerable.ToArray();
-            _defaultValueEnumerable = readValue;
-            SetPersistentData(readValue.Select(x => new CyclopsGhGoo<T>(x)));
+            var values = defaultValue as T[] ?? enumerable.ToArray();
+            _defaultValueEnumerable = values;
+            SetPersistentData(values.Select(x => new CyclopsGhGoo<T>(x)));
         }
     }
 
@@ -139,11 +139,11 @@ public class CyclopsPersistentParam<T> : GH_PersistentParam<CyclopsGhGoo<T>>, IG
             return;
         }
 
-        var gH_PreviewWireArgs = !Attributes.GetTopLevel.Selected
+        var previewArgs = !Attributes.GetTopLevel.Selected
             ? new GH_PreviewWireArgs(args.Viewport, args.Display, args.WireColour, args.DefaultCurveThickness)
             : new GH_PreviewWireArgs(args.Viewport, args.Display, args.WireColour_Selected,
                 args.DefaultCurveThickness);
-        DisplayObject.Display(gH_PreviewWireArgs);
+        DisplayObject.Display(previewArgs);
     }
 
     public void DrawViewportMeshes(IGH_PreviewArgs args)
@@ -154,10 +154,10 @@ public class CyclopsPersistentParam<T> : GH_PersistentParam<CyclopsGhGoo<T>>, IG
             return;
         }
 
-        var gH_PreviewMeshArgs = !Attributes.GetTopLevel.Selected
+        var previewArgs = !Attributes.GetTopLevel.Selected
             ? new GH_PreviewMeshArgs(args.Viewport, args.Display, args.ShadeMaterial, args.MeshingParameters)
             : new GH_PreviewMeshArgs(args.Viewport, args.Display, args.ShadeMaterial_Selected, args.MeshingParameters);
-        DisplayObject.Display(gH_PreviewMeshArgs);
+        DisplayObject.Display(previewArgs);
     }
 
     public bool Hidden { get; set; }
@@ -179,9 +179,9 @@ public class CyclopsPersistentParam<T> : GH_PersistentParam<CyclopsGhGoo<T>>, IG
 
     public void BakeGeometry(RhinoDoc doc, ObjectAttributes att, List<Guid> objIds)
     {
-        var gH_BakeUtility = new GH_BakeUtility(OnPingDocument());
-        gH_BakeUtility.BakeObjects(m_data, att, doc);
-        objIds.AddRange(gH_BakeUtility.BakedIds);
+        var bakeUtility = new GH_BakeUtility(OnPingDocument());
+        bakeUtility.BakeObjects(m_data, att, doc);
+        objIds.AddRange(bakeUtility.BakedIds);
     }
 
     #endregion

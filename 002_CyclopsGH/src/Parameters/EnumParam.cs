@@ -20,15 +20,15 @@ namespace Cyclops.GH.Parameters
         {
             PropertyInfoAttributes = new Dictionary<string, PropertyInfoAttribute>();
             TypeInfoAttribute = typeof(T).GetCustomAttribute<TypeInfoAttribute>(false);
-            var values = Enum.GetNames(typeof(T));
-            foreach (var value in values)
+            var names = Enum.GetNames(typeof(T));
+            foreach (var name in names)
             {
-                var member = typeof(T).GetMember(value)[0];
-                var atr = member.GetCustomAttribute<PropertyInfoAttribute>(false);
-                if (atr is { Description: not null })
-                    PropertyInfoAttributes.Add(value, atr);
+                var member = typeof(T).GetMember(name)[0];
+                var attribute = member.GetCustomAttribute<PropertyInfoAttribute>(false);
+                if (attribute is { Description: not null })
+                    PropertyInfoAttributes.Add(name, attribute);
                 else
-                    PropertyInfoAttributes.Add(value, null);
+                    PropertyInfoAttributes.Add(name, null);
             }
         }
 
@@ -48,12 +48,12 @@ namespace Cyclops.GH.Parameters
             {
                 var item = new System.Windows.Forms.ToolStripMenuItem(option);
                 item.Click += Menu_DoClick_SelectValue;
-                var atr = PropertyInfoAttributes[option];
-                if (atr is { Description: not null }) item.ToolTipText = atr.Description;
+                var attribute = PropertyInfoAttributes[option];
+                if (attribute is { Description: not null }) item.ToolTipText = attribute.Description;
                 if (SourceCount == 0)
                 {
-                    var val = PersistentData.get_FirstItem(false);
-                    if (val != null && val.Value == option) item.Checked = true;
+                    var current = PersistentData.get_FirstItem(false);
+                    if (current != null && current.Value == option) item.Checked = true;
                 }
                 else
                 {
