@@ -532,11 +532,11 @@ namespace Cyclops.GH.Components.Other
 
         private static string Gradient2Xml(GH_Gradient grad)
         {
-            var xml = new GH_LooseChunk("gradient");
-            if (!grad.Write(xml))
+            var chunk = new GH_LooseChunk("gradient");
+            if (!grad.Write(chunk))
                 return null;
 
-            return xml.Serialize_Xml();
+            return chunk.Serialize_Xml();
         }
 
         private static GH_Gradient Xml2Gradient(string xml)
